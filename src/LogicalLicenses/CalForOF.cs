@@ -1,0 +1,7 @@
+namespace Agilent.SA.LogicalLicenses {
+    public class CalForOF :  SimpleHwLogicalLicense {
+        public CalForOF() :
+            base( "CAL", "CalibrationForOF" ) {
+        }
+    }
+}

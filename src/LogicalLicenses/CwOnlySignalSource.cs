@@ -1,0 +1,9 @@
+namespace Agilent.SA.LogicalLicenses
+{
+    public class CwOnlySignalSource : SimpleHwLogicalLicense
+    {
+        public CwOnlySignalSource() : base( "CWS", "SignalSourceCW" )
+        {
+        }
+    }
+}

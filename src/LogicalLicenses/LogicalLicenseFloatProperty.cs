@@ -1,0 +1,27 @@
+using Agilent.SA.LicenseCommonInterfaces;
+using Agilent.SA.LicenseCommonInterfaces.Root;
+using Agilent.SA.LogicalLicenseInterfaces;
+
+namespace Agilent.SA.LogicalLicenses
+{
+    /// <summary>
+    /// A float logical license property, using real values which must be a struct.
+    /// 
+    /// Examples: minimum frequency
+    /// 
+    /// This implements LogicalLicensePropertyBase, please see this type for more details.
+    /// 
+    /// The design here is that is functions 0->n->0 as its value oscillates, where n is
+    /// the maximum value of the license key attribute
+    /// </summary>
+    public abstract class LogicalLicenseFloatProperty : LogicalLicenseStructPropertyBase<float>
+    {
+        /// <summary>
+        /// Values only rise through UpdateValue, so the largest key value wins.
+        /// </summary>
+        public LogicalLicenseFloatProperty(string logLicName, float defaultValue = 0.0f)
+            : base(logLicName, defaultValue)
+        {
+        }
+    }
+}

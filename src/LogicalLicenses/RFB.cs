@@ -1,0 +1,6 @@
+namespace Agilent.SA.LogicalLicenses {
+    public class RFB : SimpleHwLogicalLicense {
+        public RFB() : base( "RFB", "RFB" ) {
+        }
+    }
+}
