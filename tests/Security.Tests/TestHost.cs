@@ -1,0 +1,74 @@
+using System;
+using Agilent.SA.InstInterfaces;
+using Agilent.SA.LicenseCommonInterfaces;
+using Agilent.SA.LicenseHandlerInterfaces;
+using Agilent.SA.PhysicalLicenseInterfaces;
+using Agilent.SA.PhysicalLicenses;
+using Keysight.SA.InstConfInterfaces;
+using LicenseServer;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Security.Tests
+{
+    /// <summary>
+    /// The application's part, as the example does it: the host stand-ins on model N9099B and the
+    /// refusing licence server, handed to the one license handler of the process.
+    /// </summary>
+    internal static class TestHost
+    {
+        public const string Model = "N9099B";
+
+        public static readonly Agilent.SA.LicenseHandler.LicenseHandler Handler;
+
+        static TestHost()
+        {
+            InstrumentServiceProvider.AddService<IxSAConfiguration>(new XsaConfiguration(Model));
+            Handler = (Agilent.SA.LicenseHandler.LicenseHandler)LicenseHandlerHelper.GetLicenseHandler();
+            Handler.AddProvider(new RefusingLicenseServer());
+        }
+
+        /// <summary>
+        /// Hands the handler a catalog of the test's own and returns its license of the feature.
+        /// </summary>
+        public static PhysicalLicenseBase AddFactory(Action<TestFactory> populate, string feature, string version = "1.000")
+        {
+            Handler.AddFactory(TestFactory.Create(populate));
+            return (PhysicalLicenseBase)Handler.GetPhysicalLicenseInfo(new PhysicalLicenseKey(feature, version));
+        }
+    }
+
+    /// <summary>
+    /// A catalog of the test's own, filled by the given action.
+    /// </summary>
+    internal class TestFactory : PhysicalLicenseFactoryBase
+    {
+        private static Action<TestFactory> _populate;
+
+        private TestFactory()
+        {
+        }
+
+        public static TestFactory Create(Action<TestFactory> populate)
+        {
+            _populate = populate;
+            return new TestFactory();
+        }
+
+        public static string Model
+        {
+            get { return ModelNumber; }
+        }
+
+        protected override void PopulateLicenseList()
+        {
+            _populate(this);
+        }
+
+        public void Feature(string feature, string description = "Test option", EnablesUiType enablesUI = EnablesUiType.None)
+        {
+            AddFeature(feature, Version_1_000, description, enablesUI);
+        }
+    }
+}
