@@ -1,6 +1,7 @@
 using System;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.LicenseHandlerInterfaces;
+using Agilent.SA.LogicalLicenses;
 using Agilent.SA.PhysicalLicenseInterfaces;
 using Agilent.SA.PhysicalLicenses;
 using Keysight.SA.InstConfInterfaces;
@@ -20,6 +21,9 @@ namespace LicenseDemo
             AddFeature(ModelNumber + "-P03", Version_1_000, "Preamplifier, 3.6 GHz");
             AddFeature(ModelNumber + "-TVT", Version_1_000, "TV trigger");
             AddFeature(ModelNumber + "-EXM", Version_1_000, "External mixing");
+            AddFeature(ModelNumber + "-RF4", Version_1_000, "RF input 4");
+            AddFeature(ModelNumber + "-503", Version_1_000, "Frequency range to 3.6 GHz");
+            AddFeature(ModelNumber + "-T03", Version_1_000, "Tracking generator, 3 GHz");
             AddFeatureWithOptionCombos("N9063A-1", "Analog demodulation", Version_1_000, EnablesUiType.Full);
         }
     }
@@ -35,6 +39,9 @@ namespace LicenseDemo
             }
 
             InstrumentServiceProvider.AddService<IxSAConfiguration>(new XsaConfiguration(args[0].Trim()));
+            InstrumentServiceProvider.AddService<IApplicationFinder>(new ApplicationFinder());
+            InstrumentServiceProvider.AddService<IMessageService>(new MessageService());
+            InstrumentServiceProvider.AddService<ISAResourceManagerFactory>(new SAResourceManagerFactory());
 
             var handler = (Agilent.SA.LicenseHandler.LicenseHandler)LicenseHandlerHelper.GetLicenseHandler();
             handler.AddProvider(new RefusingLicenseServer());
@@ -45,6 +52,14 @@ namespace LicenseDemo
             foreach (IPhysicalLicenseCreationInfo info in factory.LicenseList)
             {
                 Console.WriteLine("  " + handler.GetPhysicalLicenseInfo(info.Key).StateSummary);
+            }
+
+            Console.WriteLine("Logical licenses:");
+            LogicalLicenseBase[] features = { new TvTrigger(), new RF4(), new ExternalMixing(), new Preamplifier(), new TrackingGenerator(), new FrequencyRange() };
+            foreach (LogicalLicenseBase feature in features)
+            {
+                feature.Initialize();
+                Console.WriteLine("  " + feature.StateSummary);
             }
             return 0;
         }

@@ -2,7 +2,6 @@ using System;
 using Agilent.SA.BaseTypes;
 using Agilent.SA.LicenseCommonInterfaces;
 using Agilent.SA.PhysicalLicenseInterfaces;
-using Agilent.SA.PhysicalLicenseInterfaces.LicenseModelInfos;
 using Agilent.SA.LogicalLicenseInterfaces;
 
 namespace Agilent.SA.LogicalLicenses

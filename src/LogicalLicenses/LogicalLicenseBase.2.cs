@@ -1906,7 +1906,7 @@ namespace Agilent.SA.LogicalLicenses
                         {
                             case UiType.Full:
                                 {
-                                    if ((license.EnablesUI & UiAvailableType.Full) != UiAvailableType.None)
+                                    if ((license.EnablesUI & EnablesUiType.Full) != EnablesUiType.None)
                                     {
                                         enables = true;
                                     }
@@ -1915,7 +1915,7 @@ namespace Agilent.SA.LogicalLicenses
 
                             case UiType.Constrained:
                                 {
-                                    if ((license.EnablesUI & UiAvailableType.Constrained) != UiAvailableType.None)
+                                    if ((license.EnablesUI & EnablesUiType.Constrained) != EnablesUiType.None)
                                     {
                                         enables = true;
                                     }

@@ -160,7 +160,7 @@ namespace Agilent.SA.LogicalLicenses
 		/// </summary>
 		/// <param name="property">The logical license property.</param>
 		public LogicalLicenseEvaluator(TProp property)
-			: base(property.LogLicDescription.LogicalLicenseName)
+			: base(property.LogicalLicenseName)
 		{
 			// The evaluator's debug name is the property's logical license name, which is set by
 			// the base constructor call.

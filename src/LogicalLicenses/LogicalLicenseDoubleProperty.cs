@@ -1,5 +1,4 @@
 using Agilent.SA.LicenseCommonInterfaces;
-using Agilent.SA.LicenseCommonInterfaces.Root;
 using Agilent.SA.LogicalLicenseInterfaces;
 
 namespace Agilent.SA.LogicalLicenses

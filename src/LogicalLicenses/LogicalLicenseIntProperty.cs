@@ -1,7 +1,6 @@
 using System;
 
 using Agilent.SA.LicenseCommonInterfaces;
-using Agilent.SA.LicenseCommonInterfaces.Root;
 using Agilent.SA.LogicalLicenseInterfaces;
 
 namespace Agilent.SA.LogicalLicenses

@@ -72,7 +72,7 @@ namespace Agilent.SA.LogicalLicenses
                 {
                     T value = DetermineLicenseKeyValue(licenseKey);
                     _phyLicValueTable.Add(licenseKey, value);
-                    if (DebugSwitch.TraceInfo)
+                    if (LogicalLicenseBase.DebugSwitch.TraceInfo)
                     {
                         System.Diagnostics.Trace.WriteLine(string.Format("License/Value table [{0}] = {1}", licenseKey.ToString(), value.ToString()), DebugCategory);
                     }
@@ -157,7 +157,7 @@ namespace Agilent.SA.LogicalLicenses
         public void Reset()
         {
             ResetValue();
-            if (DebugSwitch.TraceVerbose)
+            if (LogicalLicenseBase.DebugSwitch.TraceVerbose)
             {
                 string assertText = Value == null ? "<null>" : Value.ToString();
                 Trace.WriteLine(string.Format("Reset to Value={0}", assertText), DebugCategory);
@@ -178,7 +178,7 @@ namespace Agilent.SA.LogicalLicenses
         public bool Update(String key, T other)
         { 
         	bool res = UpdateValue(other);
-        	if (res && DebugSwitch.TraceVerbose)
+        	if (res && LogicalLicenseBase.DebugSwitch.TraceVerbose)
         	{
                 System.Diagnostics.Trace.WriteLine(string.Format("Update({0}) changed Value={1}", key, this.Value.ToString()), DebugCategory);
         	}

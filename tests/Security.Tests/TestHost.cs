@@ -4,6 +4,7 @@ using Agilent.SA.LicenseCommonInterfaces;
 using Agilent.SA.LicenseHandlerInterfaces;
 using Agilent.SA.PhysicalLicenseInterfaces;
 using Agilent.SA.PhysicalLicenses;
+using Agilent.SA.Utils;
 using Keysight.SA.InstConfInterfaces;
 using LicenseServer;
 using Xunit;
@@ -21,10 +22,19 @@ namespace Security.Tests
         public const string Model = "N9099B";
 
         public static readonly Agilent.SA.LicenseHandler.LicenseHandler Handler;
+        public static readonly MessageService Messages = new MessageService();
 
         static TestHost()
         {
             InstrumentServiceProvider.AddService<IxSAConfiguration>(new XsaConfiguration(Model));
+            InstrumentServiceProvider.AddService<IApplicationFinder>(new ApplicationFinder());
+            InstrumentServiceProvider.AddService<IMessageService>(Messages);
+            InstrumentServiceProvider.AddService<ISAResourceManagerFactory>(new SAResourceManagerFactory());
+            // Termination warnings come at once, not over 15 seconds.
+            foreach (string warning in new[] { "First", "Second", "Final" })
+            {
+                XsaConfigUtil.AppSettings["LicensingService." + warning + "TerminationWarningTime"] = "0";
+            }
             Handler = (Agilent.SA.LicenseHandler.LicenseHandler)LicenseHandlerHelper.GetLicenseHandler();
             Handler.AddProvider(new RefusingLicenseServer());
         }

@@ -1,0 +1,40 @@
+using System;
+using System.Collections.Generic;
+using Agilent.SA.LogicalLicenseInterfaces;
+using Agilent.SA.LogicalLicenses;
+using Agilent.SA.PhysicalLicenseInterfaces;
+using Agilent.SA.PhysicalLicenses;
+using Xunit;
+
+namespace Security.Tests
+{
+    public class LogicalLicenseTests
+    {
+        // J7: a simple HW logical license follows its physical license.
+        [Fact]
+        public void SimpleHwLicense_FollowsItsPhysicalLicense()
+        {
+            PhysicalLicenseBase physical = TestHost.AddFactory(f => f.Feature(TestFactory.Model + "-TVT", "TV trigger"), "N9099B-TVT");
+            var tvTrigger = new TvTrigger();
+            var changes = new List<LogicalLicenseChangedEventArgs>();
+            tvTrigger.Changed += (sender, args) => changes.Add((LogicalLicenseChangedEventArgs)args);
+            tvTrigger.Initialize();
+
+            Assert.False(tvTrigger.State);
+            Assert.Contains(physical.Key, tvTrigger.DependentLicenses);
+
+            physical.State = PhysicalLicenseState.Available;
+            physical.Notify(PhysicalLicenseEventType.Added);
+            Assert.True(tvTrigger.State);
+            Assert.Equal("N9099B-TVT", tvTrigger.Id);
+            Assert.Equal("1.000", tvTrigger.Version.VersionText);
+            Assert.Contains(changes, change => change.EventType == LogicalLicenseEventType.Added && change.Info.State);
+
+            physical.State = PhysicalLicenseState.NotLicensed;
+            physical.Notify(PhysicalLicenseEventType.Removed);
+            Assert.False(tvTrigger.State);
+            Assert.Contains(changes, change => change.EventType == LogicalLicenseEventType.Removed && !change.Info.State);
+            tvTrigger.Dispose();
+        }
+    }
+}
