@@ -286,16 +286,16 @@ namespace Agilent.SA.PhysicalLicenses
         {
             lock (_stateLock)
             {
-                // For an existing level, an entry that is already present is rebuilt. A revision
-                // is carried over only when both sides have one and the new one is earlier. If the
-                // old entry had a revision and the new one has none, that revision becomes null.
+                // For an existing level, an entry that is already present is rebuilt. Each revision
+                // is the earlier of the two: the new one when both sides have one and it is
+                // earlier, else the old one. If the new entry has none, that revision becomes null.
                 // For example, old NPI 3 with new NPI 2 gives 2, and old NPI 3 with new NPI null
                 // gives null.
                 if (_entries.ContainsKey(entry.Level))
                 {
                     var changed = false;
                     var oldEntry = _entries[entry.Level];
-                    FwRev initialNPI = null;
+                    FwRev initialNPI = (entry.InitialNPI == null) ? null : oldEntry.InitialNPI;
 
                     if ((oldEntry.InitialNPI != null) && (entry.InitialNPI != null))
                     {
@@ -310,7 +310,7 @@ namespace Agilent.SA.PhysicalLicenses
                         changed = true;
                     }
 
-                    FwRev betaNPI = null;
+                    FwRev betaNPI = (entry.BetaNPI == null) ? null : oldEntry.BetaNPI;
                     if ((oldEntry.BetaNPI != null) && (entry.BetaNPI != null))
                     {
                         if (oldEntry.BetaNPI.CompareTo(entry.BetaNPI) > 0)
