@@ -114,9 +114,8 @@ namespace Agilent.SA.PhysicalLicenses
 
             _initialNPI = initialNPI;
 
-            // This test reads the field, which is still null here, so only the initialNPI argument
-            // decides the branch. A betaNPI passed without an initialNPI is dropped.
-            if ((_initialNPI != null) || (_betaNPI != null))
+            // Either revision given: a betaNPI passed without an initialNPI is kept.
+            if ((_initialNPI != null) || (betaNPI != null))
             {
                 // The beta revision defaults to the initial one, and it is then held no later than
                 // the initial revision. For example, initial 5 and beta 7 give beta 5.
@@ -326,9 +325,8 @@ namespace Agilent.SA.PhysicalLicenses
 
                     if (changed)
                     {
-                        // The rebuild goes through the entry constructor, so a null initial
-                        // revision also clears the beta revision, and the beta revision is again
-                        // held no later than the initial one.
+                        // The rebuild goes through the entry constructor, so the beta revision is
+                        // again held no later than the initial one.
                         var newEntry = new EnhancementLevelEntry(
                             oldEntry.FeatureId.BaseFeatureGeneration, oldEntry.FeatureId.OptionBase,
                             oldEntry.Level, initialNPI, betaNPI, oldEntry.Description);
