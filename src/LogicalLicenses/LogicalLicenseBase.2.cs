@@ -1453,13 +1453,9 @@ namespace Agilent.SA.LogicalLicenses
                     }
                     else
                     {
-                        // Events from prerequisite licenses only drive the prerequisite check
-                        // above. They must not feed their own availability or properties into this
-                        // feature.
-                        if (IsPrerequisiteLicense(physicalLicenseInfo))
-                        {
-                            return;
-                        }
+                        // Events from prerequisite licenses re-evaluate the dependent licenses
+                        // below. The prerequisites are not among them, so they do not feed their
+                        // own availability or properties into this feature.
 
                         // All dependent licenses are evaluated, not only the one that raised the
                         // event. A removal can still leave another license, such as a hold-over,
