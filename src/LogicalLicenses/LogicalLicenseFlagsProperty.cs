@@ -124,7 +124,7 @@ namespace Agilent.SA.LogicalLicenses
 			// The incoming flags are OR-combined into the current value and never replace it. A
 			// key can therefore add features but never remove them.
 			SetLicense(other);
-			return Value.CompareTo(oldValue) == 0;
+			return Value.CompareTo(oldValue) != 0;
 		}
 		#endregion Implementation
 	}	// LogicalLicenseFlagsProperty<TEnum>
