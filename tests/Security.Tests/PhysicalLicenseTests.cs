@@ -101,6 +101,7 @@ namespace Security.Tests
             Assert.Equal(3, license.EnhancementLevel);
             other.PublicKeyToken = null;
             Assert.True(license.MergeDefinition((IPhysicalLicenseInfo)other));
+            Assert.False(license.MergeDefinition((IPhysicalLicenseInfo)Lic("1.000", EnablesUiType.Full, 2)));
             Assert.Equal(4, license.EnhancementLevel);
             Assert.Equal(EnablesUiType.Full | EnablesUiType.Constrained | EnablesUiType.EnablesNoUi, license.EnablesUI);
         }
