@@ -142,17 +142,21 @@ namespace Security.Tests
         {
             PhysicalLicenseBase license = TestHost.AddFactory(f => f.Feature("N9099B-Q2B"), "N9099B-Q2B");
             var heard = new Heard();
-            var server = new TestServer { Grants = false, Allows = false };
+            var server = new TestServer { Allows = false };
             license.Provider = server;
             license.Changed += heard.On;
             try
             {
                 Assert.False(license.TryCheckout(Out.MeasureStart));
                 server.Allows = true;
+                server.Grants = false;
                 Assert.False(license.TryCheckout(Out.MeasureStart));
                 Assert.Equal(State.Available, license.State);
-                Assert.Empty(heard.Events);
                 server.Grants = true;
+                license.State = State.NotLicensed;
+                Assert.False(license.TryCheckout(Out.MeasureStart));
+                Assert.Empty(heard.Events);
+                license.State = State.Available;
 
                 var starts = new[] { Out.ImmediateOperationStart, Out.MeasureStart, Out.AcquisitionStart };
                 var ends = new[] { In.ImmediateOperationEnd, In.MeasureEnd, In.AcquisitionEnd };
