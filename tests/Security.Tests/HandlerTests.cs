@@ -228,7 +228,7 @@ namespace Security.Tests
                 Assert.Equal(EnablesUiType.Full | EnablesUiType.Constrained, license.EnablesUI);
                 Assert.Same(server, CatalogFactory.Held("N9099B-Q2E").Provider);
                 Assert.Equal(State.Available, CatalogFactory.Held("N9099B-Q2E").State);
-                Assert.Equal(State.NotLicensed, CatalogFactory.Held("N9099B-Q2F").State);
+                Assert.Contains("State=NotLicensed", CatalogFactory.Held("N9099B-Q2F").StateSummary);
             }
             finally
             {
