@@ -25,6 +25,11 @@ namespace Agilent.SA.PhysicalLicenses
         /// </summary>
         public int TotalNumSlots { get; set; }
 
+        public override IPhysicalLicense CreateInstance(ILicenseHandler licenseHandler, string installedLicenseVersion)
+        {
+            return new MultiPackPhysicalLicenseBase(licenseHandler, this, installedLicenseVersion);
+        }
+
         public override string ToString()
         {
             return string.Format("{0} - {1}, {2} slots", this.Key, this.Description, this.TotalNumSlots);

@@ -33,7 +33,7 @@ namespace Security.Tests
         private bool Move(PhysLicCheckoutState to) { Checkout = Grants ? to : Checkout; return Grants; }
     }
 
-    /// <summary>A catalog of the test's own that filters bundled features and makes multi-packs.</summary>
+    /// <summary>A catalog of the test's own that is also the model's filter of bundled features.</summary>
     internal class CatalogFactory : PhysicalLicenseFactoryBase, IModelPhysicalLicenseFactory
     {
         private static Action<CatalogFactory> _populate;
@@ -67,13 +67,6 @@ namespace Security.Tests
         {
             FilterFwVersions.Add(fwVersion);
             return feature != Rejected;
-        }
-
-        public override IPhysicalLicense CreatePhysicalLicense(ILicenseHandler handler, IPhysicalLicenseCreationInfo info, IModelPhysicalLicenseFactory model, string fw, string version)
-        {
-            return info is MultiPackPhysicalLicenseCreationInfo
-                ? new MultiPackPhysicalLicenseBase(handler, info, version)
-                : base.CreatePhysicalLicense(handler, info, model, fw, version);
         }
     }
 
