@@ -175,6 +175,12 @@ namespace Security.Tests
                 Assert.Equal(Ctx.Acquisition, license.CheckoutContext);
                 Assert.False(license.TryCheckin(In.ImmediateOperationEnd));
 
+                // A checked-out license moves to another server: checked in at the old, out at the new.
+                var next = new TestServer();
+                license.Provider = next;
+                Assert.Equal(PhysLicCheckoutState.IsInTransaction, server.Checkout);
+                Assert.True(license.IsCheckedOut);
+                Assert.Equal(Ctx.Acquisition, license.CheckoutContext);
                 Assert.True(license.TryCheckin(In.Forced));
                 Assert.Equal(State.Available, license.State);
                 Assert.False(heard.Returned.Wait(200));
