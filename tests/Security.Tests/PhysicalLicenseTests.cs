@@ -106,7 +106,7 @@ namespace Security.Tests
             Assert.Equal(EnablesUiType.Full | EnablesUiType.Constrained | EnablesUiType.EnablesNoUi, license.EnablesUI);
         }
 
-        // J4 rules: StateSummary tells what is set of state, checkout, provider, expiry, UI, level and transport.
+        // J4 rules: StateSummary names the state and, where set, checkout, provider, expiry, UI, level and transport.
         [Fact]
         public void StateSummary_TellsTheLicensesState()
         {
