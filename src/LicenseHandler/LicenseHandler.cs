@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.LicenseCommonInterfaces;
 using Agilent.SA.LicenseHandlerInterfaces;
@@ -169,7 +170,7 @@ namespace Agilent.SA.LicenseHandler
             IPhysicalLicense license = GetPhysicalLicenseInfo(key) as IPhysicalLicense;
             if (license != null)
             {
-                license.Changed += callback;
+                Join(license, callback);
             }
         }
 
@@ -181,7 +182,7 @@ namespace Agilent.SA.LicenseHandler
             IPhysicalLicense license = GetPhysicalLicenseInfo(key) as IPhysicalLicense;
             if (license != null && license.PublicKeyToken == publicKeyToken)
             {
-                license.Changed += callback;
+                Join(license, callback);
             }
         }
 
@@ -213,6 +214,20 @@ namespace Agilent.SA.LicenseHandler
         #endregion
 
         #region Helpers
+
+        /// <summary>
+        /// The callback joins the license's Changed event. A license already in an active state
+        /// tells its new subscriber so, on another thread, once the subscriber's own bookkeeping
+        /// of the subscription is done.
+        /// </summary>
+        private static void Join(IPhysicalLicense license, PhysicalLicenseChangeEventDelegate callback)
+        {
+            license.Changed += callback;
+            if (license.IsActiveState)
+            {
+                Task.Factory.StartNew(() => callback(license.Key, new PhysicalLicenseChangedEventArgs(license, PhysicalLicenseEventType.Added)));
+            }
+        }
 
         /// <summary>
         /// The first licence server that knows the license as active, else the first one.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using Agilent.SA.LogicalLicenseInterfaces;
 using Agilent.SA.LogicalLicenses;
 using Agilent.SA.PhysicalLicenseInterfaces;
@@ -35,6 +36,27 @@ namespace Security.Tests
             Assert.False(tvTrigger.State);
             Assert.Contains(changes, change => change.EventType == LogicalLicenseEventType.Removed && !change.Info.State);
             tvTrigger.Dispose();
+        }
+
+        // J7 rules: a license already available when the logical license subscribes turns it on.
+        [Fact]
+        public void SimpleHwLicense_InitializedAfterItsLicenseIsAvailable_IsOn()
+        {
+            PhysicalLicenseBase physical = TestHost.AddFactory(f => f.Feature(TestFactory.Model + "-RF4", "RF input 4"), "N9099B-RF4");
+            physical.State = PhysicalLicenseState.Available;
+            var rf4 = new RF4();
+            try
+            {
+                rf4.Initialize();
+                Assert.True(SpinWait.SpinUntil(() => rf4.State, 2000));
+                Assert.Equal("N9099B-RF4", rf4.Id);
+            }
+            finally
+            {
+                physical.State = PhysicalLicenseState.NotLicensed;
+                physical.Notify(PhysicalLicenseEventType.Removed);
+                rf4.Dispose();
+            }
         }
     }
 }
