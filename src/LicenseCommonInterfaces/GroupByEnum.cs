@@ -10,7 +10,7 @@ namespace Agilent.SA.LicenseCommonInterfaces
     public enum GroupByEnum
     {
         None = 0,
-        /// <summary>The whole key, feature:version.</summary>
+        /// <summary>The feature, given alone or as its key feature:version.</summary>
         Feature = 0x1,
         /// <summary>Prefix, base id and generation of the feature.</summary>
         LicenseId = 0x2,
