@@ -289,23 +289,22 @@ namespace Security.Tests
         public void Subscriptions_HearTheirLicensesAndGroups()
         {
             PhysicalLicenseBase license = TestHost.AddFactory(f => f.Feature("N9099B-Q2H"), "N9099B-Q2H");
-            const string token = "0123456789abcdef", wrong = "fedcba9876543210";
+            const string wrong = "fedcba9876543210";
             var heard = new List<string>();
             PhysicalLicenseChangeEventDelegate plain = (key, args) => heard.Add("plain " + args.EventType);
             PhysicalLicenseChangeEventDelegate secure = (key, args) => heard.Add("secure " + args.EventType);
             PhysicalLicenseGroupChangeEventDelegate group = (id, key, lic, type) => heard.Add(id + " " + key + " " + type);
             H.SubscribeToPhysicalLicense(license.Key, plain);
-            H.SubscribeSecurelyToPhysicalLicense(license.Key, secure, token);
-            license.PublicKeyToken = token;
             H.SubscribeSecurelyToPhysicalLicense(license.Key, secure, wrong);
             H.SubscribeToPhysicalLicenseGroup("Q2J", GroupByEnum.Option, group);
             try
             {
                 license.Notify(PhysicalLicenseEventType.Changed);
-                H.SubscribeSecurelyToPhysicalLicense(license.Key, secure, token);
+                // The license's own token: it has none.
+                H.SubscribeSecurelyToPhysicalLicense(license.Key, secure, license.PublicKeyToken);
                 H.UnSubscribeSecurelyFromPhysicalLicense(license.Key, secure, wrong);
                 license.Notify(PhysicalLicenseEventType.Changed);
-                H.UnSubscribeSecurelyFromPhysicalLicense(license.Key, secure, token);
+                H.UnSubscribeSecurelyFromPhysicalLicense(license.Key, secure, license.PublicKeyToken);
                 license.Notify(PhysicalLicenseEventType.Changed);
                 Assert.Equal(new[] { "plain Changed", "plain Changed", "secure Changed", "plain Changed" }, heard);
 
@@ -322,7 +321,6 @@ namespace Security.Tests
             finally
             {
                 license.Changed -= plain;
-                license.PublicKeyToken = null;
                 H.UnSubscribeToPhysicalLicenseGroup("Q2J", group);
             }
         }

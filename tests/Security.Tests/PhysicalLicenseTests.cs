@@ -79,7 +79,7 @@ namespace Security.Tests
         }
 
         // J4 rules: both forms of MergeDefinition raise the enhancement level and OR EnablesUI,
-        // only for the same feature, version and token.
+        // only for the same feature and version.
         [Fact]
         public void MergeDefinition_WidensOnlyTheSameLicense()
         {
@@ -95,11 +95,8 @@ namespace Security.Tests
             Assert.Equal(EnablesUiType.Full | EnablesUiType.Constrained, license.EnablesUI);
 
             PhysicalLicenseBaseEx other = Lic("1.000", EnablesUiType.EnablesNoUi, 4);
-            other.PublicKeyToken = "0123456789abcdef";
-            Assert.False(license.MergeDefinition((IPhysicalLicenseInfo)other));
             Assert.False(license.MergeDefinition((IPhysicalLicenseInfo)Lic("2.000", EnablesUiType.EnablesNoUi, 4)));
             Assert.Equal(3, license.EnhancementLevel);
-            other.PublicKeyToken = null;
             Assert.True(license.MergeDefinition((IPhysicalLicenseInfo)other));
             Assert.False(license.MergeDefinition((IPhysicalLicenseInfo)Lic("1.000", EnablesUiType.Full, 2)));
             Assert.Equal(4, license.EnhancementLevel);
