@@ -61,47 +61,57 @@ namespace Security.Tests
             return license.Property.GetValueAsObject(physical.Key);
         }
 
-        // J9: Preamplifier, the preamp's upper frequency from its option.
+        // J9: Preamplifier follows the options of the INTERNAL_PREAMP group, its value the highest
+        // preamp frequency among them.
         [Fact]
-        public void Preamplifier_ValueFromOption()
+        public void Preamplifier_FollowsItsGroupOptions()
         {
-            PhysicalLicenseBase[] p = Add("N9099B-P03", "N9099B-P07", "N9099B-PCX");
+            PhysicalLicenseBase[] p = TestHost.AddPredefinedOptions(LicenseSpecialGroupEnum.INTERNAL_PREAMP, "P04", "P08");
             var preamp = Create(() => new Preamplifier());
             try
             {
-                Set(true, p);
-                Assert.Equal(3.6e9, ValueOf(preamp, p[0]));
-                Assert.Equal(7e9, ValueOf(preamp, p[1]));
-                Assert.Equal(1.1e11, ValueOf(preamp, p[2]));
-                // The INTERNAL_PREAMP group holds no license registered from here.
+                Set(true, p[0]);
+                Assert.True(preamp.State);
+                Assert.Equal(3.9e9, preamp.Property.ValueAsObject);
+                Set(true, p[1]);
+                Assert.Equal(8.4e9, preamp.Property.ValueAsObject);
+                Set(false, p[0]);
+                Assert.True(preamp.State);
+                Assert.Equal(8.4e9, preamp.Property.ValueAsObject);
+                Set(false, p[1]);
                 Assert.False(preamp.State);
             }
             finally
             {
-                Set(false, p);
                 preamp.Dispose();
+                Set(false, p);
             }
         }
 
-        // J9: TrackingGenerator, the generator's upper frequency from its option.
+        // J9: TrackingGenerator follows the options of the INT_TRACK_GEN group, its value the
+        // highest generator frequency among them.
         [Fact]
-        public void TrackingGenerator_ValueFromOption()
+        public void TrackingGenerator_FollowsItsGroupOptions()
         {
-            PhysicalLicenseBase[] p = Add("N9099B-T03", "N9099B-T07", "N9099B-P03");
+            PhysicalLicenseBase[] p = TestHost.AddPredefinedOptions(LicenseSpecialGroupEnum.INT_TRACK_GEN, "T06", "T13");
             var tg = Create(() => new TrackingGenerator());
             try
             {
-                Set(true, p);
-                Assert.Equal(3.6e9, ValueOf(tg, p[0]));
-                Assert.Equal(7e9, ValueOf(tg, p[1]));
-                Assert.Equal(0.0, ValueOf(tg, p[2]));
-                // The INT_TRACK_GEN group holds no license registered from here.
+                Set(true, p[0]);
+                Assert.True(tg.State);
+                Assert.Equal(6.05e9, tg.Property.ValueAsObject);
+                Set(true, p[1]);
+                Assert.Equal(13.8e9, tg.Property.ValueAsObject);
+                Set(false, p[0]);
+                Assert.True(tg.State);
+                Assert.Equal(13.8e9, tg.Property.ValueAsObject);
+                Set(false, p[1]);
                 Assert.False(tg.State);
             }
             finally
             {
-                Set(false, p);
                 tg.Dispose();
+                Set(false, p);
             }
         }
 
@@ -131,24 +141,31 @@ namespace Security.Tests
             }
         }
 
-        // J9: FrequencyRange, the top frequency of an option this model defines; none is defined
-        // here (the FrequencyRangeGroup is empty), so an option gives 0 and no feature is found.
+        // J9: FrequencyRange defines the options of the FrequencyRangeGroup, follows them and finds
+        // the smallest one that covers a frequency.
         [Fact]
-        public void FrequencyRange_ValueAndFinder()
+        public void FrequencyRange_FollowsItsGroupOptions()
         {
-            PhysicalLicenseBase option = Add("N9099B-503")[0];
+            PhysicalLicenseBase[] p = TestHost.AddPredefinedOptions(LicenseSpecialGroupEnum.FrequencyRangeGroup, "507", "513");
             var range = Create(() => new FrequencyRange());
             try
             {
-                Set(true, option);
-                Assert.Equal(0.0, ValueOf(range, option));
+                Assert.Equal("507", ((IFrequencyRangeFeatureFinder)range).FindDefinedFeature(5e9));
+                Set(true, p[0]);
+                Assert.True(range.State);
+                Assert.Equal(7e9, range.Property.ValueAsObject);
+                Set(true, p[1]);
+                Assert.Equal(13.6e9, range.Property.ValueAsObject);
+                Set(false, p[0]);
+                Assert.True(range.State);
+                Assert.Equal(13.6e9, range.Property.ValueAsObject);
+                Set(false, p[1]);
                 Assert.False(range.State);
-                Assert.Null(((IFrequencyRangeFeatureFinder)range).FindDefinedFeature(3e9));
             }
             finally
             {
-                Set(false, option);
                 range.Dispose();
+                Set(false, p);
             }
         }
 
@@ -190,47 +207,59 @@ namespace Security.Tests
             }
         }
 
-        // J9: EnhancedPhaseNoise, the grade bit of an EPn option; another option gives none.
+        // J9: EnhancedPhaseNoise follows the options of the EnhPhaseNoiseLicenseGroup, its value the
+        // grade bits of them.
         [Fact]
-        public void EnhancedPhaseNoise_GradeFromOption()
+        public void EnhancedPhaseNoise_FollowsItsGroupOptions()
         {
-            PhysicalLicenseBase[] p = Add("N9099B-EP1", "N9099B-EP5", "N9099B-EPX");
+            PhysicalLicenseBase[] p = TestHost.AddPredefinedOptions(LicenseSpecialGroupEnum.EnhPhaseNoiseLicenseGroup, "EP2", "EP3");
             var epn = Create(() => new EnhancedPhaseNoise());
             try
             {
                 Set(true, p[0]);
-                Assert.Equal(EnhancedPhaseNoiseType.Option1, ValueOf(epn, p[0]));
-                Assert.Equal(EnhancedPhaseNoiseType.Option5, ValueOf(epn, p[1]));
-                Assert.Equal(EnhancedPhaseNoiseType.None, ValueOf(epn, p[2]));
+                Assert.True(epn.State);
+                Assert.Equal(EnhancedPhaseNoiseType.Option2, epn.Property.ValueAsObject);
+                Set(true, p[1]);
+                Assert.Equal(EnhancedPhaseNoiseType.Option2 | EnhancedPhaseNoiseType.Option3, epn.Property.ValueAsObject);
+                Set(false, p[0]);
+                Assert.True(epn.State);
+                Assert.Equal(EnhancedPhaseNoiseType.Option3, epn.Property.ValueAsObject);
+                Set(false, p[1]);
                 Assert.False(epn.State);
             }
             finally
             {
-                Set(false, p[0]);
                 epn.Dispose();
+                Set(false, p);
             }
         }
 
-        // J9: InformationBW, the CAL option (IqBandwidth) gives the full bandwidths.
+        // J9: InformationBW follows the options of the FullCapabilityGroup and the CAL option
+        // (IqBandwidth), its value the largest bandwidths among them.
         [Fact]
-        public void InformationBW_FromCalOption()
+        public void InformationBW_FollowsItsGroupOptionsAndCal()
         {
+            PhysicalLicenseBase b25 = TestHost.AddPredefinedOptions(LicenseSpecialGroupEnum.FullCapabilityGroup, "B25")[0];
             PhysicalLicenseBase cal = Add("N9099B-CAL")[0];
             var bw = Create(() => new InformationBW());
             try
             {
-                Set(true, cal);
+                Set(true, b25);
                 Assert.True(bw.State);
-                var value = (InformationBwMaximums)bw.Property.ValueAsObject;
-                Assert.Equal(new[] { 25e6, 1e9, 40e6, 80e6 }, new[] { value.NarrowRF, value.WideRF, value.BbiqReal, value.BbiqComplex });
+                Assert.Equal(0, new InformationBwMaximums(25e6, 25e6, 25e6, 50e6).CompareTo(bw.Property.ValueAsObject));
+                Set(true, cal);
+                Assert.Equal(0, new InformationBwMaximums(25e6, 1e9, 40e6, 80e6).CompareTo(bw.Property.ValueAsObject));
+                Set(false, b25);
+                Assert.True(bw.State);
+                Assert.Equal(0, new InformationBwMaximums(25e6, 1e9, 40e6, 80e6).CompareTo(bw.Property.ValueAsObject));
                 Set(false, cal);
                 Assert.False(bw.State);
                 Assert.Equal(0, new InformationBwMaximums().CompareTo(bw.Property.ValueAsObject));
             }
             finally
             {
-                Set(false, cal);
                 bw.Dispose();
+                Set(false, b25, cal);
             }
         }
 

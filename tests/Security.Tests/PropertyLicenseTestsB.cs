@@ -21,21 +21,36 @@ namespace Security.Tests
     {
         // All physical licenses are made before any logical license of this class exists.
         private static readonly PhysicalLicenseBase EdcOpt = Lic("N9099B-EDC"), Crw = Lic("N9099B-CRW"),
-            Cr3 = Lic("N9099B-CR3"), Crp = Lic("N9099B-CRP"), Tds = Lic("N9099B-TDS"), Fs2 = Lic("N9099B-FS2"),
+            Cr3 = Lic("N9099B-CR3"), Crp = Lic("N9099B-CRP"), Tds = Lic("N9099B-TDS"),
             Emc = Lic("N6141A-1FP"), EmcD = Lic("N6141D-1FP"), EssFwB = Lic("N9060B-1FP"), EssFwA = Lic("N9060A-1FP"),
-            Ab6 = Lic("N9099B-AB6"), Abd = Lic("N9099B-ABD"), R13 = Lic("N9099B-R13"), Mpb = Lic("N9099B-MPB"),
-            Ft1 = Lic("N9099B-FT1"), Ft2 = Lic("N9099B-FT2"), Rt1 = Lic("N9099B-RT1"), Rt2 = Lic("N9099B-RT2"),
-            Fsa = Lic("N9099B-FSA"), Dp2 = Lic("N9099B-DP2"), B40 = Lic("N9099B-B40"), S40 = Lic("N9099B-S40"),
-            H1g = Lic("N9099B-H1G");
+            Abd = Lic("N9099B-ABD"), R13 = Lic("N9099B-R13"), Mpb = Lic("N9099B-MPB"),
+            Fsa = Lic("N9099B-FSA"), Dp2 = Lic("N9099B-DP2");
 
-        private static readonly PhysicalLicenseBase[] All = { EdcOpt, Crw, Cr3, Crp, Tds, Fs2, Emc, EmcD, EssFwB, EssFwA,
-            Ab6, Abd, R13, Mpb, Ft1, Ft2, Rt1, Rt2, Fsa, Dp2, B40, S40, H1g };
+        // Options of the special license groups, as the application's predefined table holds them.
+        private static readonly PhysicalLicenseBase Fs2 = Group(LicenseSpecialGroupEnum.HardwareSupportsMeasurement, "FS2"),
+            Akz = Group(LicenseSpecialGroupEnum.BaseLicense, "AKZ"), H1gApp = Group(LicenseSpecialGroupEnum.UnsupportedApplication, "H1G"),
+            Ft1 = Group(LicenseSpecialGroupEnum.FREQ_MASK_TRIG, "FT1"), Ft2 = Group(LicenseSpecialGroupEnum.FREQ_MASK_TRIG, "FT2"),
+            Rt1 = Group(LicenseSpecialGroupEnum.REAL_TIME_ANALYSIS, "RT1"), Rt2 = Group(LicenseSpecialGroupEnum.REAL_TIME_ANALYSIS, "RT2");
+
+        // The fixed options of an SA application of the Sa group.
+        private static readonly PhysicalLicenseBase[] Sa = TestHost.AddPredefined(new[] { "B40", "S40", "H1G", "B1G" }.Select(option =>
+            new PhysicalLicenseAppFixedOptIdentifier("N9098A-" + option, "9098", "N", "A", option, true, false, true, LicenseSpecialGroupEnum.Sa)).ToArray());
+
+        private static readonly PhysicalLicenseBase SaB40 = Sa[0], SaS40 = Sa[1], SaH1g = Sa[2], SaB1g = Sa[3];
+
+        private static readonly PhysicalLicenseBase[] All = { EdcOpt, Crw, Cr3, Crp, Tds, Emc, EmcD, EssFwB, EssFwA,
+            Abd, R13, Mpb, Fsa, Dp2, Fs2, Akz, H1gApp, Ft1, Ft2, Rt1, Rt2, SaB40, SaS40, SaH1g, SaB1g };
 
         private static readonly XsaConfiguration Config = (XsaConfiguration)InstrumentServiceProvider.GetService<IxSAConfiguration>();
 
         private static PhysicalLicenseBase Lic(string feature)
         {
             return TestHost.AddFactory(f => f.Feature(feature), feature);
+        }
+
+        private static PhysicalLicenseBase Group(LicenseSpecialGroupEnum group, string option)
+        {
+            return TestHost.AddPredefinedOptions(group, option)[0];
         }
 
         private static void On(params PhysicalLicenseBase[] licenses)
@@ -58,7 +73,7 @@ namespace Security.Tests
 
         /// <summary>
         /// Makes and initializes the license on the given model, runs the check, then puts the
-        /// model back, turns the physical licenses off and disposes the license.
+        /// model back, disposes the license and turns the physical licenses off.
         /// </summary>
         private static void With<T>(Action<T> check, string model = TestHost.Model) where T : LogicalLicenseBase, new()
         {
@@ -73,8 +88,8 @@ namespace Security.Tests
             finally
             {
                 Config.ModelNumber = TestHost.Model;
-                Off(All.Where(physical => physical.IsActiveState).ToArray());
                 license?.Dispose();
+                Off(All.Where(physical => physical.IsActiveState).ToArray());
             }
         }
 
@@ -98,15 +113,21 @@ namespace Security.Tests
             });
         }
 
-        // J9: the EDC value is the EDC flag plus the flags of the available prerequisites.
+        // J9: the EDC value is the EDC flag plus the flags of the available prerequisites, the 1 GHz
+        // output among them from the UnsupportedApplication group.
         [Fact]
         public void Edc_ValueFollowsItsPrerequisites()
         {
             With<ExternalDigitizerControl>(edc =>
             {
-                On(Crw, EdcOpt);
-                Assert.Equal(Edc.ExternalIfOut | Edc.OscilloscopeDigitizer, edc.LicensedFeatures);
+                On(EdcOpt, H1gApp);
+                Assert.True(edc.State);
+                Assert.Equal(Edc.ExternalIfOut1GHzBW | Edc.Edc, edc.LicensedFeatures);
+                On(Crw);
+                Assert.Equal(Edc.ExternalIfOut1GHzBW | Edc.ExternalIfOut | Edc.Edc, edc.LicensedFeatures);
+                Off(H1gApp);
                 Assert.True(edc.IsEdcLicensed && edc.IsAnyEdcSupportedIFOutLicensed);
+                Assert.Equal(Edc.ExternalIfOut | Edc.Edc, edc.LicensedFeatures);
                 Off(EdcOpt);
                 Assert.False(edc.State || edc.IsEdcLicensed);
                 Assert.Equal(Edc.ExternalIfOut, edc.LicensedFeatures);
@@ -141,21 +162,22 @@ namespace Security.Tests
             }
         }
 
-        // J9: TDS and the EMC application (6141) set their FPGA image flags; FS2 gives the sweep image.
+        // J9: FS2 of the HardwareSupportsMeasurement group gives the sweep image, TDS and the EMC
+        // application (6141) the TDS loader; all three images are a conflict.
         [Fact]
         public void FpgaCapabilities_FlagsFollowTheirOptions()
         {
             With<FpgaCapabilities>(fpga =>
             {
+                On(Fs2);
+                Assert.True(fpga.State && fpga.FpgaSweepLicensed);
                 On(Tds);
-                Assert.True(fpga.State);
-                Assert.Equal(FpgaLicensedFeatures.FF2_TDS_LoaderFPGAImage, fpga.Property.ValueAsObject);
+                Assert.Equal(FpgaLicensedFeatures.SweepFpgaImage | FpgaLicensedFeatures.FF2_TDS_LoaderFPGAImage, fpga.Property.ValueAsObject);
                 Assert.False(fpga.FpgaTdsLicensed);
                 On(Emc);
-                Assert.True(fpga.FpgaTdsLicensed);
+                Assert.True(fpga.FpgaTdsLicensed && fpga.FpgaLicenseConflict);
+                Off(Fs2);
                 Assert.False(fpga.FpgaSweepLicensed || fpga.FpgaLicenseConflict);
-                On(Fs2);
-                Assert.Equal(FpgaLicensedFeatures.SweepFpgaImage, ValueOf(fpga, Fs2));
                 Off(Tds, Emc);
                 Assert.False(fpga.State);
                 Assert.Equal(FpgaLicensedFeatures.None, fpga.Property.ValueAsObject);
@@ -180,16 +202,21 @@ namespace Security.Tests
             Assert.False(merged.Update(other));
         }
 
-        // J9: essential firmware grants its languages; an option code grants its own language.
+        // J9: an option of the BaseLicense group grants its own language, essential firmware its
+        // languages.
         [Fact]
         public void UILocalization_LanguagesFollowTheLicenses()
         {
             With<UILocalization>(ui =>
             {
-                On(EssFwB, Ab6);
+                On(Akz);
+                Assert.True(ui.State);
+                Assert.Equal(new[] { "en-US", "pt-BR" }, UISupportedLanguages.Instance.SupportedCultureNames);
+                On(EssFwB);
+                Assert.Equal(new[] { "en-US", "ru-RU", "fr-FR", "zh-CN", "ko-KR", "ja-JP", "es-ES", "pt-BR" }, UISupportedLanguages.Instance.SupportedCultureNames);
+                Off(Akz);
                 Assert.True(ui.State);
                 Assert.Equal(new[] { "en-US", "ru-RU", "fr-FR", "zh-CN", "ko-KR", "ja-JP", "es-ES" }, UISupportedLanguages.Instance.SupportedCultureNames);
-                Assert.Equal(new[] { "ar-SA" }, ((UISupportedLanguages)ValueOf(ui, Ab6)).SupportedCultureNames);
                 Off(EssFwB);
                 Assert.False(ui.State);
                 Assert.Equal(new[] { "en-US" }, UISupportedLanguages.Instance.SupportedCultureNames);
@@ -255,29 +282,32 @@ namespace Security.Tests
             }
         }
 
-        // FREQ_MASK_TRIG and REAL_TIME_ANALYSIS are special groups: the value is read per key.
+        // The license follows the unrestricted and restricted options of its group; it is export
+        // restricted while a restricted option is available.
         private static void AssertExportRestricted<T>(PhysicalLicenseBase unrestricted, PhysicalLicenseBase restricted) where T : ExportRestrictedLogicalLicense, new()
         {
             With<T>(license =>
             {
-                On(unrestricted, restricted, Emc);
-                Assert.Equal(true, ValueOf(license, restricted));
-                Assert.Equal(false, ValueOf(license, unrestricted));
-                Assert.Equal(false, ValueOf(license, Emc));
+                On(unrestricted);
+                Assert.True(license.State);
                 Assert.False(license.ExportRestricted);
+                On(restricted);
+                Assert.True(license.ExportRestricted);
+                Off(unrestricted);
+                Assert.True(license.State && license.ExportRestricted);
             });
         }
 
-        // J9: FT2 is the export restricted frequency mask trigger, FT1 the unrestricted one.
+        // J9: FrequencyMaskTrigger, FT1 unrestricted and FT2 restricted.
         [Fact]
-        public void FrequencyMaskTrigger_Ft2IsRestricted()
+        public void FrequencyMaskTrigger_FollowsItsGroupOptions()
         {
             AssertExportRestricted<FrequencyMaskTrigger>(Ft1, Ft2);
         }
 
-        // J9: RT2 is the export restricted real-time analysis, RT1 the unrestricted one.
+        // J9: RealTimeAnalysisHardware, RT1 unrestricted and RT2 restricted.
         [Fact]
-        public void RealTimeAnalysisHardware_Rt2IsRestricted()
+        public void RealTimeAnalysisHardware_FollowsItsGroupOptions()
         {
             AssertExportRestricted<RealTimeAnalysisHardware>(Rt1, Rt2);
         }
@@ -305,45 +335,54 @@ namespace Security.Tests
             }
         }
 
-        // J9: DP2 turns on the digital processing hardware; B40 alone counts only inside the SA group.
+        // J9: DP2 or the B40 option of the Sa group turns on the digital processing hardware;
+        // another option of the group does not.
         [Fact]
-        public void DigitalProcessingHw_FollowsDp2()
+        public void DigitalProcessingHw_FollowsDp2AndSaB40()
         {
             With<DigitalProcessingHw>(dsp =>
             {
-                On(B40);
+                On(SaS40);
                 Assert.False(dsp.State);
-                On(Dp2);
+                On(SaB40);
                 Assert.True(dsp.State);
-                Assert.Equal(0, dsp.Property.ValueAsObject);
+                On(Dp2);
+                Off(SaB40);
+                Assert.True(dsp.State);
                 Off(Dp2);
                 Assert.False(dsp.State);
             });
         }
 
-        // J9: S40 counts only inside the SA special group, never as a plain option.
+        // J9: the S40 option of the Sa group turns on the baseband IQ analysis bandwidth.
         [Fact]
-        public void BaseBandIQAnalysisBW_OnlyThroughTheSaGroup()
+        public void BaseBandIQAnalysisBW_FollowsSaS40()
         {
             With<BaseBandIQAnalysisBW>(iq =>
             {
-                On(S40);
-                Assert.False(iq.State || iq.FeatureEnablesLicense(S40.Feature));
-                Assert.Equal(0, ValueOf(iq, S40));
-                Assert.Equal("Sa[S40]", iq.Id);
+                On(SaB40);
+                Assert.False(iq.State);
+                On(SaS40);
+                Assert.True(iq.State);
+                Assert.Equal(SaS40.Feature, iq.Id);
+                Off(SaS40);
+                Assert.False(iq.State);
             });
         }
 
-        // J9: H1G or B1G counts only inside the SA special group, never as a plain option.
+        // J9: the H1G or B1G option of the Sa group turns on IF2 out.
         [Fact]
-        public void IF2Out_OnlyThroughTheSaGroup()
+        public void IF2Out_FollowsSaH1gAndB1g()
         {
             With<IF2Out>(if2 =>
             {
-                On(H1g);
-                Assert.False(if2.State || if2.FeatureEnablesLicense(H1g.Feature));
-                Assert.Equal(0, ValueOf(if2, H1g));
-                Assert.Equal("Sa[H1G|B1G]", if2.Id);
+                On(SaH1g);
+                Assert.True(if2.State);
+                On(SaB1g);
+                Off(SaH1g);
+                Assert.True(if2.State);
+                Off(SaB1g);
+                Assert.False(if2.State);
             });
         }
     }

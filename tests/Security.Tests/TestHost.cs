@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Reflection;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.LicenseCommonInterfaces;
 using Agilent.SA.LicenseHandlerInterfaces;
@@ -46,6 +48,32 @@ namespace Security.Tests
         {
             Handler.AddFactory(TestFactory.Create(populate));
             return (PhysicalLicenseBase)Handler.GetPhysicalLicenseInfo(new PhysicalLicenseKey(feature, version));
+        }
+
+        /// <summary>
+        /// Stands for the application's predefined table, which it registers through
+        /// FeatureToFeatureData.AddFeatures behind that call's check of the caller: registers each
+        /// identifier under its ID through the table's private AddFeature, then hands the handler a
+        /// catalog of those features and returns its licenses of them.
+        /// </summary>
+        public static PhysicalLicenseBase[] AddPredefined(params PhysicalLicenseIdentifierBase[] identifiers)
+        {
+            MethodInfo addFeature = typeof(FeatureToFeatureData).GetMethod("AddFeature", BindingFlags.NonPublic | BindingFlags.Instance);
+            foreach (PhysicalLicenseIdentifierBase identifier in identifiers)
+            {
+                addFeature.Invoke(FeatureToFeatureData.Instance, new object[] { identifier.ID, identifier });
+            }
+            Handler.AddFactory(TestFactory.Create(f => Array.ForEach(identifiers, identifier => f.Feature(identifier.ID))));
+            return identifiers.Select(identifier => (PhysicalLicenseBase)Handler.GetPhysicalLicenseInfo(
+                new PhysicalLicenseKey(identifier.ID, "1.000"))).ToArray();
+        }
+
+        /// <summary>
+        /// AddPredefined for HW options of the model in a special license group.
+        /// </summary>
+        public static PhysicalLicenseBase[] AddPredefinedOptions(LicenseSpecialGroupEnum group, params string[] options)
+        {
+            return AddPredefined(options.Select(option => new PhysicalLicenseHwOptIdentifier(Model + "-" + option, Model, option, group)).ToArray());
         }
     }
 
