@@ -61,31 +61,39 @@ namespace Security.Tests
             return license.Property.GetValueAsObject(physical.Key);
         }
 
+        /// <summary>
+        /// The license turns on with the first option and its value, takes the value of both when the
+        /// second comes, keeps the second's when the first goes, and turns off when both are gone.
+        /// </summary>
+        private static void AssertFollowsOptions(LogicalLicenseBase license, PhysicalLicenseBase[] options, object first, object both, object second)
+        {
+            try
+            {
+                Set(true, options[0]);
+                Assert.True(license.State);
+                Assert.Equal(first, license.Property.ValueAsObject);
+                Set(true, options[1]);
+                Assert.Equal(both, license.Property.ValueAsObject);
+                Set(false, options[0]);
+                Assert.True(license.State);
+                Assert.Equal(second, license.Property.ValueAsObject);
+                Set(false, options[1]);
+                Assert.False(license.State);
+            }
+            finally
+            {
+                license.Dispose();
+                Set(false, options);
+            }
+        }
+
         // J9: Preamplifier follows the options of the INTERNAL_PREAMP group, its value the highest
         // preamp frequency among them.
         [Fact]
         public void Preamplifier_FollowsItsGroupOptions()
         {
             PhysicalLicenseBase[] p = TestHost.AddPredefinedOptions(LicenseSpecialGroupEnum.INTERNAL_PREAMP, "P04", "P08");
-            var preamp = Create(() => new Preamplifier());
-            try
-            {
-                Set(true, p[0]);
-                Assert.True(preamp.State);
-                Assert.Equal(3.9e9, preamp.Property.ValueAsObject);
-                Set(true, p[1]);
-                Assert.Equal(8.4e9, preamp.Property.ValueAsObject);
-                Set(false, p[0]);
-                Assert.True(preamp.State);
-                Assert.Equal(8.4e9, preamp.Property.ValueAsObject);
-                Set(false, p[1]);
-                Assert.False(preamp.State);
-            }
-            finally
-            {
-                preamp.Dispose();
-                Set(false, p);
-            }
+            AssertFollowsOptions(Create(() => new Preamplifier()), p, 3.9e9, 8.4e9, 8.4e9);
         }
 
         // J9: TrackingGenerator follows the options of the INT_TRACK_GEN group, its value the
@@ -94,25 +102,7 @@ namespace Security.Tests
         public void TrackingGenerator_FollowsItsGroupOptions()
         {
             PhysicalLicenseBase[] p = TestHost.AddPredefinedOptions(LicenseSpecialGroupEnum.INT_TRACK_GEN, "T06", "T13");
-            var tg = Create(() => new TrackingGenerator());
-            try
-            {
-                Set(true, p[0]);
-                Assert.True(tg.State);
-                Assert.Equal(6.05e9, tg.Property.ValueAsObject);
-                Set(true, p[1]);
-                Assert.Equal(13.8e9, tg.Property.ValueAsObject);
-                Set(false, p[0]);
-                Assert.True(tg.State);
-                Assert.Equal(13.8e9, tg.Property.ValueAsObject);
-                Set(false, p[1]);
-                Assert.False(tg.State);
-            }
-            finally
-            {
-                tg.Dispose();
-                Set(false, p);
-            }
+            AssertFollowsOptions(Create(() => new TrackingGenerator()), p, 6.05e9, 13.8e9, 13.8e9);
         }
 
         // Preamplifier and TrackingGenerator: the 3 and 7 GHz options on N9000A/N9000B/M9290A;
@@ -148,25 +138,9 @@ namespace Security.Tests
         {
             PhysicalLicenseBase[] p = TestHost.AddPredefinedOptions(LicenseSpecialGroupEnum.FrequencyRangeGroup, "507", "513");
             var range = Create(() => new FrequencyRange());
-            try
-            {
-                Assert.Equal("507", ((IFrequencyRangeFeatureFinder)range).FindDefinedFeature(5e9));
-                Set(true, p[0]);
-                Assert.True(range.State);
-                Assert.Equal(7e9, range.Property.ValueAsObject);
-                Set(true, p[1]);
-                Assert.Equal(13.6e9, range.Property.ValueAsObject);
-                Set(false, p[0]);
-                Assert.True(range.State);
-                Assert.Equal(13.6e9, range.Property.ValueAsObject);
-                Set(false, p[1]);
-                Assert.False(range.State);
-            }
-            finally
-            {
-                range.Dispose();
-                Set(false, p);
-            }
+            string covering = ((IFrequencyRangeFeatureFinder)range).FindDefinedFeature(5e9);
+            AssertFollowsOptions(range, p, 7e9, 13.6e9, 13.6e9);
+            Assert.Equal("507", covering);
         }
 
         // FrequencyRangeProperty on options a model defines: the option is translated to the
@@ -213,25 +187,8 @@ namespace Security.Tests
         public void EnhancedPhaseNoise_FollowsItsGroupOptions()
         {
             PhysicalLicenseBase[] p = TestHost.AddPredefinedOptions(LicenseSpecialGroupEnum.EnhPhaseNoiseLicenseGroup, "EP2", "EP3");
-            var epn = Create(() => new EnhancedPhaseNoise());
-            try
-            {
-                Set(true, p[0]);
-                Assert.True(epn.State);
-                Assert.Equal(EnhancedPhaseNoiseType.Option2, epn.Property.ValueAsObject);
-                Set(true, p[1]);
-                Assert.Equal(EnhancedPhaseNoiseType.Option2 | EnhancedPhaseNoiseType.Option3, epn.Property.ValueAsObject);
-                Set(false, p[0]);
-                Assert.True(epn.State);
-                Assert.Equal(EnhancedPhaseNoiseType.Option3, epn.Property.ValueAsObject);
-                Set(false, p[1]);
-                Assert.False(epn.State);
-            }
-            finally
-            {
-                epn.Dispose();
-                Set(false, p);
-            }
+            AssertFollowsOptions(Create(() => new EnhancedPhaseNoise()), p, EnhancedPhaseNoiseType.Option2,
+                EnhancedPhaseNoiseType.Option2 | EnhancedPhaseNoiseType.Option3, EnhancedPhaseNoiseType.Option3);
         }
 
         // J9: InformationBW follows the options of the FullCapabilityGroup and the CAL option
