@@ -34,7 +34,7 @@ namespace Security.Tests
 
         // The fixed options of an SA application of the Sa group.
         private static readonly PhysicalLicenseBase[] Sa = TestHost.AddPredefined(new[] { "B40", "S40", "H1G", "B1G" }.Select(option =>
-            new PhysicalLicenseAppFixedOptIdentifier("N9098A-" + option, "9098", "N", "A", option, true, false, true, LicenseSpecialGroupEnum.Sa)).ToArray());
+            new PhysicalLicenseAppFixedOptIdentifier("N9096A-" + option, "9096", "N", "A", option, true, false, true, LicenseSpecialGroupEnum.Sa)).ToArray());
 
         private static readonly PhysicalLicenseBase SaB40 = Sa[0], SaS40 = Sa[1], SaH1g = Sa[2], SaB1g = Sa[3];
 
