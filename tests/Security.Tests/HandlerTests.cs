@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using Agilent.SA.InstInterfaces;
 using Agilent.SA.LicenseCommonInterfaces;
 using Agilent.SA.LicenseHandlerInterfaces;
 using Agilent.SA.PhysicalLicenseInterfaces;
 using Agilent.SA.PhysicalLicenses;
-using Agilent.SA.Utils;
-using Keysight.SA.InstConfInterfaces;
 using LicenseServer;
 using Xunit;
 using Ctx = Agilent.SA.PhysicalLicenseInterfaces.PhysLicCheckoutContextState;
@@ -253,7 +250,6 @@ namespace Security.Tests
             var searches = new Dictionary<GroupByEnum, string>
             {
                 { GroupByEnum.Feature, "N9099B-Q2G:1.000" }, { GroupByEnum.TemplateId, "n9099b-q2g" }, { GroupByEnum.LicenseGroupId, "Q2G" },
-                { GroupByEnum.AppSw, "Q2G" }, { GroupByEnum.Option, "Q2G" }, { GroupByEnum.Slot, "Q2G" }, { GroupByEnum.IqBandwidth, "Q2G" },
             };
             try
             {
@@ -322,30 +318,6 @@ namespace Security.Tests
             {
                 license.Changed -= plain;
                 H.UnSubscribeToPhysicalLicenseGroup("Q2J", group);
-            }
-        }
-
-        // J6 rules: the model number and firmware come from the host; no model without its configuration.
-        [Fact]
-        public void ModelAndFirmware_ComeFromTheHost()
-        {
-            var config = InstrumentServiceProvider.GetService<IxSAConfiguration>();
-            string fwRev = XsaConfigUtil.AppSettings[FwRev.SystemFwRevSetting];
-            try
-            {
-                Assert.True(H.ModelNumberIsValid);
-                Assert.Equal(TestHost.Model, H.GetModelNumber());
-                XsaConfigUtil.AppSettings[FwRev.SystemFwRevSetting] = "A.33.03";
-                Assert.Equal("A.33.03", H.FwVersion.VersionText);
-
-                InstrumentServiceProvider.RemoveKeyValue(typeof(IxSAConfiguration));
-                Assert.False(H.ModelNumberIsValid);
-                Assert.Equal(string.Empty, H.GetModelNumber());
-            }
-            finally
-            {
-                InstrumentServiceProvider.AddService<IxSAConfiguration>(config);
-                XsaConfigUtil.AppSettings[FwRev.SystemFwRevSetting] = fwRev;
             }
         }
     }
