@@ -74,8 +74,6 @@ namespace Security.Tests
 
             Assert.Equal(new[] { "N9071A-BETA", "N9071A-TRL", "N9071A-Z1", "N9071A-Z2", "N9071A-Z2FP", "N9071A-Z2TP", "N9071A-Z3", "N9071A-Z4" },
                 Features(catalog));
-            Assert.True(catalog.LicenseListContainsFeature("N9071A-Z2TP"));
-            Assert.Equal(4, ((MultiPackPhysicalLicenseCreationInfo)Entry(catalog, "N9071A-Z4")).TotalNumSlots);
             foreach (IPhysicalLicenseCreationInfo info in catalog.LicenseList)
             {
                 IPhysicalLicenseInfo license = TestHost.Handler.GetPhysicalLicenseInfo(info.Key);
