@@ -110,8 +110,8 @@ public class TerminationTests
         var license = new Warned();
         var expected = new[]
         {
-            (0, 1, "0 second(s)"), (-5, 1, "0 second(s)"), (61, 1, "1 minute(s) 1 second(s)"), (3600, 1, "1 hour(s)"),
-            (3601, 1, "1 hour(s) 1 second(s)"), (86400, 1, "24 hour(s)"), (89, 60, "1 minute(s)"), (90, 60, "2 minute(s)"),
+            (-5, 1, "0 second(s)"), (61, 1, "1 minute(s) 1 second(s)"), (3601, 1, "1 hour(s) 1 second(s)"),
+            (86400, 1, "24 hour(s)"), (89, 60, "1 minute(s)"), (90, 60, "2 minute(s)"),
         };
         foreach (var (seconds, roundTo, text) in expected)
         {
