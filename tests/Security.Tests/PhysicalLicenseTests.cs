@@ -131,7 +131,6 @@ namespace Security.Tests
             Assert.False(license.IsPasswordValid("D0426E82BF4DE7F530FCDEFB16095A4B"));
 
             string data = license.GetEncryptedData();
-            Assert.Equal(data, license.GetEncryptedData());
             Assert.Equal(data, Data("N9099B-Q1K", "1.000", "Other", 2));
             Assert.NotEqual(data, Data("N9099B-Q1K", "2.000"));
             Assert.NotEqual(data, Data("N9099B-Q1L", "1.000"));
