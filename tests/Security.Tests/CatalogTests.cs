@@ -28,7 +28,13 @@ namespace Security.Tests
             Assert.NotNull(TestHost.Handler);
         }
 
-        protected override void PopulateLicenseList() => _populate?.Invoke(this);
+        protected override void PopulateLicenseList()
+        {
+            if (_populate != null)
+            {
+                _populate(this);
+            }
+        }
 
         /// <summary>
         /// A catalog filled by populate, built with the predefined filter as given (then put back).
@@ -49,15 +55,26 @@ namespace Security.Tests
             }
         }
 
-        private static string[] Features(CatalogTests catalog, string start = "") => catalog.LicenseList.Select(i => i.Feature)
-            .Where(f => f.StartsWith(start, StringComparison.Ordinal)).OrderBy(f => f, StringComparer.Ordinal).ToArray();
+        private static string[] Features(CatalogTests catalog, string start = "")
+        {
+            return catalog.LicenseList.Select(i => i.Feature)
+                .Where(f => f.StartsWith(start, StringComparison.Ordinal)).OrderBy(f => f, StringComparer.Ordinal).ToArray();
+        }
 
-        private static IPhysicalLicenseCreationInfo Entry(CatalogTests catalog, string feature) => catalog.LicenseList.Single(i => i.Feature == feature);
+        private static IPhysicalLicenseCreationInfo Entry(CatalogTests catalog, string feature)
+        {
+            return catalog.LicenseList.Single(i => i.Feature == feature);
+        }
 
-        private static PhysicalLicenseBundleEntryInfo[] Bundled(params string[] features) => features.Select(f => new PhysicalLicenseBundleEntryInfo(f)).ToArray();
+        private static PhysicalLicenseBundleEntryInfo[] Bundled(params string[] features)
+        {
+            return features.Select(f => new PhysicalLicenseBundleEntryInfo(f)).ToArray();
+        }
 
-        private static int Level(IPhysicalLicenseCreationInfo info, string version) =>
-            info.EnhancementLevel.GetLevel(PhysicalLicenseVersion.VersionStringToDate(version));
+        private static int Level(IPhysicalLicenseCreationInfo info, string version)
+        {
+            return info.EnhancementLevel.GetLevel(PhysicalLicenseVersion.VersionStringToDate(version));
+        }
 
         // J2: an application's catalog, handed to the license handler, becomes its licenses.
         [Fact]
