@@ -78,13 +78,26 @@ namespace Security.Tests
             Assert.Equal(4, Assert.IsType<MultiPackPhysicalLicenseBase>(CatalogFactory.Held("N9099B-Q1M")).NumSlots);
         }
 
+        private static PhysicalLicenseBaseEx Lic(string version, EnablesUiType ui, int level)
+        {
+            return new PhysicalLicenseBaseEx(TestHost.Handler, "N9099B-Q1F", version, "Test", ui, level);
+        }
+
+        private static PhysicalLicenseCreationInfo Def(string feature, string version, int level)
+        {
+            return CatalogFactory.Definition(feature, version, EnablesUiType.Full, level);
+        }
+
+        private static string Data(string feature, string version, string desc = "One", int level = 0)
+        {
+            return new PhysicalLicenseBaseEx(TestHost.Handler, feature, version, desc, EnablesUiType.None, level).GetEncryptedData();
+        }
+
         // J4 rules: both forms of MergeDefinition raise the enhancement level and OR EnablesUI,
         // only for the same feature and version.
         [Fact]
         public void MergeDefinition_WidensOnlyTheSameLicense()
         {
-            PhysicalLicenseBaseEx Lic(string version, EnablesUiType ui, int level) => new PhysicalLicenseBaseEx(TestHost.Handler, "N9099B-Q1F", version, "Test", ui, level);
-            PhysicalLicenseCreationInfo Def(string feature, string version, int level) => CatalogFactory.Definition(feature, version, EnablesUiType.Full, level);
             PhysicalLicenseBaseEx license = Lic("1.000", EnablesUiType.Constrained, 1);
             Assert.False(license.MergeDefinition(Def("N9099B-Q1F", "2.000", 5)));
             Assert.False(license.MergeDefinition(Def("N9099B-Q1G", "1.000", 5)));
@@ -124,8 +137,6 @@ namespace Security.Tests
         [Fact]
         public void PasswordAndEncryptedData()
         {
-            string Data(string feature, string version, string desc = "One", int level = 0) =>
-                new PhysicalLicenseBaseEx(TestHost.Handler, feature, version, desc, EnablesUiType.None, level).GetEncryptedData();
             var license = new PhysicalLicenseBaseEx(TestHost.Handler, "N9099B-Q1K", "1.000", "One");
             Assert.False(license.IsPasswordValid(string.Empty));
             Assert.False(license.IsPasswordValid("D0426E82BF4DE7F530FCDEFB16095A4B"));
