@@ -21,13 +21,45 @@ namespace Security.Tests
         public bool Active = true, Grants = true, Allows = true;
         public string[] Features;
         public PhysLicCheckoutState Checkout = PhysLicCheckoutState.IsInTransaction;
-        public string Name { get { return "TestServer"; } }
-        public bool AllowsCheckout { get { return Allows; } }
-        public PhysLicCheckoutState GetCheckoutState(PhysicalLicenseKey key) { return Checkout; }
-        public bool IsActiveLicense(PhysicalLicenseKey key) { return Active && (Features == null || Features.Contains(key.Feature)); }
-        public bool TryCheckout(PhysicalLicenseKey key) { return Move(PhysLicCheckoutState.OutForInstrument); }
-        public bool TryCheckin(PhysicalLicenseKey key) { return Move(PhysLicCheckoutState.IsInTransaction); }
-        private bool Move(PhysLicCheckoutState to) { Checkout = Grants ? to : Checkout; return Grants; }
+
+        public string Name
+        {
+            get { return "TestServer"; }
+        }
+
+        public bool AllowsCheckout
+        {
+            get { return Allows; }
+        }
+
+        public PhysLicCheckoutState GetCheckoutState(PhysicalLicenseKey key)
+        {
+            return Checkout;
+        }
+
+        public bool IsActiveLicense(PhysicalLicenseKey key)
+        {
+            return Active && (Features == null || Features.Contains(key.Feature));
+        }
+
+        public bool TryCheckout(PhysicalLicenseKey key)
+        {
+            return Move(PhysLicCheckoutState.OutForInstrument);
+        }
+
+        public bool TryCheckin(PhysicalLicenseKey key)
+        {
+            return Move(PhysLicCheckoutState.IsInTransaction);
+        }
+
+        private bool Move(PhysLicCheckoutState to)
+        {
+            if (Grants)
+            {
+                Checkout = to;
+            }
+            return Grants;
+        }
     }
 
     /// <summary>A catalog of the test's own that is also the model's filter of bundled features.</summary>
@@ -56,9 +88,15 @@ namespace Security.Tests
             return (PhysicalLicenseBase)TestHost.Handler.GetPhysicalLicenseInfo(new PhysicalLicenseKey(feature, version));
         }
 
-        public void Add(PhysicalLicenseCreationInfo info) { AddFeature(info); }
+        public void Add(PhysicalLicenseCreationInfo info)
+        {
+            AddFeature(info);
+        }
 
-        protected override void PopulateLicenseList() { _populate(this); }
+        protected override void PopulateLicenseList()
+        {
+            _populate(this);
+        }
 
         public bool PassesLicenseFilter(string fwVersion, string feature, bool isBundledEntry)
         {
@@ -78,9 +116,20 @@ namespace Security.Tests
 
             public void On(PhysicalLicenseKey key, PhysicalLicenseChangedEventArgs args)
             {
-                lock (Events) { Events.Add(args.EventType); }
-                if (args.EventType == PhysicalLicenseEventType.Returned) { Returned.Set(); }
+                lock (Events)
+                {
+                    Events.Add(args.EventType);
+                }
+                if (args.EventType == PhysicalLicenseEventType.Returned)
+                {
+                    Returned.Set();
+                }
             }
+        }
+
+        private static string[] Found(string id, GroupByEnum type)
+        {
+            return H.GetPhysicalLicenseList(id, type).Select(key => key.Feature).ToArray();
         }
 
         private static void Release(PhysicalLicenseBase license)
@@ -262,7 +311,6 @@ namespace Security.Tests
                 Assert.Empty(H.GetPhysicalLicenseList("Q2G", GroupByEnum.TemplateId));
                 Assert.Empty(H.GetPhysicalLicenseList("N9099B-Q2G", GroupByEnum.None));
 
-                string[] Found(string id, GroupByEnum type) => H.GetPhysicalLicenseList(id, type).Select(key => key.Feature).ToArray();
                 Assert.Contains("N9073A-2FP", Found("N9073A", GroupByEnum.LicenseId));
                 Assert.DoesNotContain("N9073B-2FP", Found("N9073A", GroupByEnum.LicenseId));
                 Assert.Contains("N9073B-2FP", Found("9073", GroupByEnum.LicenseBaseId));
