@@ -20,11 +20,11 @@ namespace Security.Tests
             Assert.Equal("P03", hwOption.LicenseGroupId);
             Assert.Equal("P03", hwOption.ResolveFields("N9099B-P03").Option);
 
-            IPhysLicFeatureTemplateData application = features.FindFeature("N9068A-2FP");
+            IPhysLicFeatureTemplateData application = features.FindFeature("N9098A-2FP");
             Assert.IsType<PhysicalLicenseAppIdentifier>(application);
-            IPhysLicFeatureResolvedData fields = application.ResolveFields("N9068A-2FP");
+            IPhysLicFeatureResolvedData fields = application.ResolveFields("N9098A-2FP");
             Assert.Equal("N", fields.Prefix);
-            Assert.Equal("9068", fields.BaseId);
+            Assert.Equal("9098", fields.BaseId);
             Assert.Equal("A", fields.Generation);
             Assert.Equal("2", fields.Tier);
 
