@@ -291,8 +291,8 @@ namespace Security.Tests
             CatalogFactory.Add(f =>
             {
                 f.Add(CatalogFactory.Definition("N9099B-Q2G"));
-                f.Add(CatalogFactory.Definition("N9073A-2FP"));
-                f.Add(CatalogFactory.Definition("N9073B-2FP"));
+                f.Add(CatalogFactory.Definition("N9097A-2FP"));
+                f.Add(CatalogFactory.Definition("N9097B-2FP"));
             });
             PhysicalLicenseBase option = CatalogFactory.Held("N9099B-Q2G");
             Assert.Null(H.GetPhysicalLicenseInfo(new PhysicalLicenseKey("N9099B-Q2G", "2.000")));
@@ -311,12 +311,12 @@ namespace Security.Tests
                 Assert.Empty(H.GetPhysicalLicenseList("Q2G", GroupByEnum.TemplateId));
                 Assert.Empty(H.GetPhysicalLicenseList("N9099B-Q2G", GroupByEnum.None));
 
-                Assert.Contains("N9073A-2FP", Found("N9073A", GroupByEnum.LicenseId));
-                Assert.DoesNotContain("N9073B-2FP", Found("N9073A", GroupByEnum.LicenseId));
-                Assert.Contains("N9073B-2FP", Found("9073", GroupByEnum.LicenseBaseId));
-                Assert.Contains("N9073A-2FP", Found("N9073", GroupByEnum.GenerationAggregateId));
-                Assert.Contains("N9073B-2FP", Found("N9073", GroupByEnum.GenerationAggregateId));
-                Assert.DoesNotContain("N9073A-2FP", Found("9073", GroupByEnum.GenerationAggregateId));
+                Assert.Contains("N9097A-2FP", Found("N9097A", GroupByEnum.LicenseId));
+                Assert.DoesNotContain("N9097B-2FP", Found("N9097A", GroupByEnum.LicenseId));
+                Assert.Contains("N9097B-2FP", Found("9097", GroupByEnum.LicenseBaseId));
+                Assert.Contains("N9097A-2FP", Found("N9097", GroupByEnum.GenerationAggregateId));
+                Assert.Contains("N9097B-2FP", Found("N9097", GroupByEnum.GenerationAggregateId));
+                Assert.DoesNotContain("N9097A-2FP", Found("9097", GroupByEnum.GenerationAggregateId));
 
                 option.State = State.Available;
                 Assert.All(searches, search => Assert.True(H.IsLicenseInstalled(search.Value, search.Key)));
