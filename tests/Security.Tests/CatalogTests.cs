@@ -82,14 +82,14 @@ namespace Security.Tests
         {
             CatalogTests catalog = Catalog(c =>
             {
-                c.AddFeature("N9071A-Z1", Version_1_000, "Z1 measurements");
-                c.AddFeatureWithOptionCombos("N9071A-Z2", "Z2 measurements", Version_1_000, EnablesUiType.Full);
-                c.AddBundle("N9071A-Z3", Version_1_000, "Z bundle", Bundled("N9071A-Z1"));
-                c.AddFeature(new MultiPackPhysicalLicenseCreationInfo("N9071A-Z4", Version_1_000, "Z4 pack", 4));
+                c.AddFeature("N9181A-Z1", Version_1_000, "Z1 measurements");
+                c.AddFeatureWithOptionCombos("N9181A-Z2", "Z2 measurements", Version_1_000, EnablesUiType.Full);
+                c.AddBundle("N9181A-Z3", Version_1_000, "Z bundle", Bundled("N9181A-Z1"));
+                c.AddFeature(new MultiPackPhysicalLicenseCreationInfo("N9181A-Z4", Version_1_000, "Z4 pack", 4));
             });
             TestHost.Handler.AddFactory(catalog);
 
-            Assert.Equal(new[] { "N9071A-BETA", "N9071A-TRL", "N9071A-Z1", "N9071A-Z2", "N9071A-Z2FP", "N9071A-Z2TP", "N9071A-Z3", "N9071A-Z4" },
+            Assert.Equal(new[] { "N9181A-BETA", "N9181A-TRL", "N9181A-Z1", "N9181A-Z2", "N9181A-Z2FP", "N9181A-Z2TP", "N9181A-Z3", "N9181A-Z4" },
                 Features(catalog));
             foreach (IPhysicalLicenseCreationInfo info in catalog.LicenseList)
             {
@@ -98,7 +98,7 @@ namespace Security.Tests
                 Assert.Equal(info.EnablesUI, license.EnablesUI);
                 Assert.Equal(info.IsLicenseBundle, license.IsLicenseBundle);
             }
-            Assert.Equal(EnablesUiType.SpecialLicenseCase, Entry(catalog, "N9071A-BETA").EnablesUI);
+            Assert.Equal(EnablesUiType.SpecialLicenseCase, Entry(catalog, "N9181A-BETA").EnablesUI);
         }
 
         [Fact]
@@ -112,13 +112,13 @@ namespace Security.Tests
             {
                 catalog = Catalog(c =>
                 {
-                    c.AddModelBasedFeature("9072A-Z1", "Z1", Version_1_000, EnablesUiType.None);
-                    c.AddModelBasedFeatureWithOptionCombos("9072B-Z2", "Z2", Version_1_000, EnablesUiType.None);
-                    c.AddModelBasedBundledFeature(new[] { new PhysicalLicenseBundleEntryInfo("9072A-Z1"),
-                        new PhysicalLicenseBundleEntryInfo("N9040B-Z9", isHwFeature: true) }, "9072C-Z5", Version_1_000, "Z5");
-                    c.AddModelBasedMulitTierFeatureWithOptionCombos("9073", "Z6", "Z6", Version_1_000, null);
-                    c.AddModelBasedEosVersionFeatureWithOptionCombos("9074", "Z7", null);
-                    c.AddModelBasedEosVersTierFeatWithOptCombos("9075", "Z8", "2", null);
+                    c.AddModelBasedFeature("9182A-Z1", "Z1", Version_1_000, EnablesUiType.None);
+                    c.AddModelBasedFeatureWithOptionCombos("9182B-Z2", "Z2", Version_1_000, EnablesUiType.None);
+                    c.AddModelBasedBundledFeature(new[] { new PhysicalLicenseBundleEntryInfo("9182A-Z1"),
+                        new PhysicalLicenseBundleEntryInfo("N9040B-Z9", isHwFeature: true) }, "9182C-Z5", Version_1_000, "Z5");
+                    c.AddModelBasedMulitTierFeatureWithOptionCombos("9183", "Z6", "Z6", Version_1_000, null);
+                    c.AddModelBasedEosVersionFeatureWithOptionCombos("9184", "Z7", null);
+                    c.AddModelBasedEosVersTierFeatWithOptCombos("9185", "Z8", "2", null);
                 });
             }
             finally
@@ -131,11 +131,11 @@ namespace Security.Tests
             // Per prefix: 1 feature, 5 option combos (3 options, trial, beta), 1 bundle, 5 combos
             // for each of 3 tiers, and 5 for each of D and E with and without HW access code EM.
             Assert.Equal(1 + 5 + 1 + 3 * 5 + 2 * (2 * 2 * 5), numbers.Length);
-            Assert.Subset(new HashSet<string>(numbers), new HashSet<string> { "9072A-Z1", "9072B-TRL", "9072B-Z2TP", "9073C-Z6FP",
-                "9073A-BETA", "9074D-1", "9074EM0E-1FP", "90752D-TRL", "9075EM2E-1TP" });
-            Assert.Equal(VersionWildcard, Entry(catalog, "U9074EM0D-1").Version);
-            var bundle = (PhysicalLicenseBundleCreateInfo)Entry(catalog, "U9072C-Z5");
-            Assert.Equal(new[] { "N9040B-Z9", "U9072A-Z1" }, bundle.BundledLicenses.Keys.Select(e => e.Feature));
+            Assert.Subset(new HashSet<string>(numbers), new HashSet<string> { "9182A-Z1", "9182B-TRL", "9182B-Z2TP", "9183C-Z6FP",
+                "9183A-BETA", "9184D-1", "9184EM0E-1FP", "91852D-TRL", "9185EM2E-1TP" });
+            Assert.Equal(VersionWildcard, Entry(catalog, "U9184EM0D-1").Version);
+            var bundle = (PhysicalLicenseBundleCreateInfo)Entry(catalog, "U9182C-Z5");
+            Assert.Equal(new[] { "N9040B-Z9", "U9182A-Z1" }, bundle.BundledLicenses.Keys.Select(e => e.Feature));
         }
 
         [Fact]
@@ -143,24 +143,24 @@ namespace Security.Tests
         {
             CatalogTests catalog = Catalog(c =>
             {
-                c.AddFeatureWithOptionCombos("N9076A-Z1", "Z1", Version_1_000, trialLevel: new EnhancementVersionToLevelTable("Z1", 3), defaultTrialBetaLevel: 4);
-                c.AddFeatureWithOptionCombos("N9076A-Z2", "Z2", Version_1_000, trialLevel: new EnhancementVersionToLevelTable("Z2", 5));
-                c.AddFeature("N9077A-TRL", Version_1_000, "Own trial");
-                c.AddFeatureWithOptionCombos("N9077A-Z1", "Z1", Version_1_000);
-                c.AddFeatureWithOptionCombos("N9078A", "No option", Version_1_000);
+                c.AddFeatureWithOptionCombos("N9186A-Z1", "Z1", Version_1_000, trialLevel: new EnhancementVersionToLevelTable("Z1", 3), defaultTrialBetaLevel: 4);
+                c.AddFeatureWithOptionCombos("N9186A-Z2", "Z2", Version_1_000, trialLevel: new EnhancementVersionToLevelTable("Z2", 5));
+                c.AddFeature("N9187A-TRL", Version_1_000, "Own trial");
+                c.AddFeatureWithOptionCombos("N9187A-Z1", "Z1", Version_1_000);
+                c.AddFeatureWithOptionCombos("N9188A", "No option", Version_1_000);
             });
 
-            Assert.Equal(new[] { "N9076A-BETA", "N9076A-TRL", "N9076A-Z1", "N9076A-Z1FP", "N9076A-Z1TP", "N9076A-Z2", "N9076A-Z2FP", "N9076A-Z2TP" },
-                Features(catalog, "N9076A"));
+            Assert.Equal(new[] { "N9186A-BETA", "N9186A-TRL", "N9186A-Z1", "N9186A-Z1FP", "N9186A-Z1TP", "N9186A-Z2", "N9186A-Z2FP", "N9186A-Z2TP" },
+                Features(catalog, "N9186A"));
             // The first caller for a base sets the trial and beta entries.
-            Assert.Equal("Z1 (Trial)", Entry(catalog, "N9076A-TRL").Description);
-            Assert.Equal(3, Level(Entry(catalog, "N9076A-TRL"), "1.000"));
-            Assert.Equal(4, Level(Entry(catalog, "N9076A-BETA"), "1.000"));
+            Assert.Equal("Z1 (Trial)", Entry(catalog, "N9186A-TRL").Description);
+            Assert.Equal(3, Level(Entry(catalog, "N9186A-TRL"), "1.000"));
+            Assert.Equal(4, Level(Entry(catalog, "N9186A-BETA"), "1.000"));
             // A -TRL entry added by AddFeature counts for its base.
-            Assert.Equal(new[] { "N9077A-BETA", "N9077A-TRL", "N9077A-Z1", "N9077A-Z1FP", "N9077A-Z1TP" }, Features(catalog, "N9077A"));
-            Assert.Equal("Own trial", Entry(catalog, "N9077A-TRL").Description);
+            Assert.Equal(new[] { "N9187A-BETA", "N9187A-TRL", "N9187A-Z1", "N9187A-Z1FP", "N9187A-Z1TP" }, Features(catalog, "N9187A"));
+            Assert.Equal("Own trial", Entry(catalog, "N9187A-TRL").Description);
             // A feature without an option has no base, so no trial or beta entries.
-            Assert.Equal(new[] { "N9078A", "N9078AFP", "N9078ATP" }, Features(catalog, "N9078A"));
+            Assert.Equal(new[] { "N9188A", "N9188AFP", "N9188ATP" }, Features(catalog, "N9188A"));
             Assert.Equal(8 + 5 + 3, catalog.LicenseList.Length);
         }
 
@@ -169,37 +169,37 @@ namespace Security.Tests
         {
             CatalogTests catalog = Catalog(c =>
             {
-                c.AddFeature("N9080A-Z1", Version_1_000, "Z1", EnablesUiType.None, OtherOS);
-                c.AddFeature("N9080A-Z2", Version_1_000, "Z2", EnablesUiType.None, PhysicalLicenseEnumUtil.CurrentOS);
-                c.AddModelBasedFeature("9080A-Z3", "Z3", Version_1_000, EnablesUiType.None, OtherOS);
-                c.AddFeatureWithOptionCombos("N9080A-Z4", "Z4", Version_1_000, EnablesUiType.None, OtherOS);
-                c.AddModelBasedFeatureWithOptionCombos("9080A-Z5", "Z5", Version_1_000, EnablesUiType.None, OtherOS);
+                c.AddFeature("N9190A-Z1", Version_1_000, "Z1", EnablesUiType.None, OtherOS);
+                c.AddFeature("N9190A-Z2", Version_1_000, "Z2", EnablesUiType.None, PhysicalLicenseEnumUtil.CurrentOS);
+                c.AddModelBasedFeature("9190A-Z3", "Z3", Version_1_000, EnablesUiType.None, OtherOS);
+                c.AddFeatureWithOptionCombos("N9190A-Z4", "Z4", Version_1_000, EnablesUiType.None, OtherOS);
+                c.AddModelBasedFeatureWithOptionCombos("9190A-Z5", "Z5", Version_1_000, EnablesUiType.None, OtherOS);
                 c.AddCommonGpVsaFeaturesWithBaseCombos("89601X", "Z6", "Z6", Version_1_000, EnablesUiType.None, OtherOS);
-                c.AddBundle("N9080A-Z7", Version_1_000, "Z7", new[] { new PhysicalLicenseBundleEntryInfo("N9080A-Z1", requiredOS: OtherOS),
-                    new PhysicalLicenseBundleEntryInfo("N9080A-Z2") });
-                c.m_createInfoList.Add(new PhysicalLicenseCreationInfo("N9080A-Z8", Version_1_000, "Z8", EnablesUiType.None, OtherOS));
+                c.AddBundle("N9190A-Z7", Version_1_000, "Z7", new[] { new PhysicalLicenseBundleEntryInfo("N9190A-Z1", requiredOS: OtherOS),
+                    new PhysicalLicenseBundleEntryInfo("N9190A-Z2") });
+                c.m_createInfoList.Add(new PhysicalLicenseCreationInfo("N9190A-Z8", Version_1_000, "Z8", EnablesUiType.None, OtherOS));
             });
 
-            Assert.Equal(new[] { "N9080A-Z2", "N9080A-Z7", "N9080A-Z8" }, Features(catalog));
-            Assert.Equal(new[] { "N9080A-Z2" }, ((PhysicalLicenseBundleCreateInfo)Entry(catalog, "N9080A-Z7")).BundledLicenses.Keys.Select(e => e.Feature));
+            Assert.Equal(new[] { "N9190A-Z2", "N9190A-Z7", "N9190A-Z8" }, Features(catalog));
+            Assert.Equal(new[] { "N9190A-Z2" }, ((PhysicalLicenseBundleCreateInfo)Entry(catalog, "N9190A-Z7")).BundledLicenses.Keys.Select(e => e.Feature));
             // An entry put in the list past the helpers is still not reported.
-            Assert.True(catalog.LicenseListContainsFeature("N9080A-Z2"));
-            Assert.False(catalog.LicenseListContainsFeature("N9080A-Z8"));
+            Assert.True(catalog.LicenseListContainsFeature("N9190A-Z2"));
+            Assert.False(catalog.LicenseListContainsFeature("N9190A-Z8"));
         }
 
         [Fact]
         public void PredefinedFilter_DropsUnknownFeaturesWhileEnabled()
         {
-            FeatureToFeatureData.Instance.FindFeature("N9081A-Z1"); // now a known feature
+            FeatureToFeatureData.Instance.FindFeature("N9191A-Z1"); // now a known feature
             Action<CatalogTests> populate = c =>
             {
-                c.AddFeatureWithOptionCombos("N9081A-Z1", "Z1", Version_1_000);
-                c.AddBundle("N9081A-Z2", Version_1_000, "Z2", Bundled("N9081A-Z1"));
-                c.AddBundleWithStdOpts("N9081B-Z3", Version_1_000, "Z3", Bundled("N9081A-Z1"));
-                c.AddFeature("N9081A-Z4", Version_1_000, "Z4");
+                c.AddFeatureWithOptionCombos("N9191A-Z1", "Z1", Version_1_000);
+                c.AddBundle("N9191A-Z2", Version_1_000, "Z2", Bundled("N9191A-Z1"));
+                c.AddBundleWithStdOpts("N9191B-Z3", Version_1_000, "Z3", Bundled("N9191A-Z1"));
+                c.AddFeature("N9191A-Z4", Version_1_000, "Z4");
             };
 
-            Assert.Equal(new[] { "N9081A-Z1", "N9081A-Z4" }, Features(Catalog(populate, filter: true)));
+            Assert.Equal(new[] { "N9191A-Z1", "N9191A-Z4" }, Features(Catalog(populate, filter: true)));
             Assert.Equal(12, Catalog(populate, filter: false).LicenseList.Length);
         }
 
@@ -208,23 +208,23 @@ namespace Security.Tests
         {
             CatalogTests catalog = Catalog(c =>
             {
-                c.AddBundle("N9082A-Z1", Version_1_000, "Empty", new PhysicalLicenseBundleEntryInfo[0]);
-                c.AddBundle("N9082A-Z2", Version_1_000, "None", null);
-                c.AddBundle("N9082A-Z3", Version_1_000, "Always", new PhysicalLicenseBundleEntryInfo[0], alwaysAdd: true);
-                c.AddBundleWithStdOpts("N9082B-Z4", Version_1_000, "Empty", new PhysicalLicenseBundleEntryInfo[0]);
-                c.AddBundleWithStdOpts("N9082C-Z5", Version_1_000, "Z5", Bundled("N9082A-Z9"));
-                c.AddBundleWithStdOpts("N9082C-Z6", Version_1_000, "Z6", Bundled("N9082A-Z8"));
+                c.AddBundle("N9192A-Z1", Version_1_000, "Empty", new PhysicalLicenseBundleEntryInfo[0]);
+                c.AddBundle("N9192A-Z2", Version_1_000, "None", null);
+                c.AddBundle("N9192A-Z3", Version_1_000, "Always", new PhysicalLicenseBundleEntryInfo[0], alwaysAdd: true);
+                c.AddBundleWithStdOpts("N9192B-Z4", Version_1_000, "Empty", new PhysicalLicenseBundleEntryInfo[0]);
+                c.AddBundleWithStdOpts("N9192C-Z5", Version_1_000, "Z5", Bundled("N9192A-Z9"));
+                c.AddBundleWithStdOpts("N9192C-Z6", Version_1_000, "Z6", Bundled("N9192A-Z8"));
                 c.AddModelImplicitBundle(new PhysicalLicenseBundleEntryInfo[0]);
-                c.AddModelImplicitBundle(Bundled("N9082A-Z7"));
+                c.AddModelImplicitBundle(Bundled("N9192A-Z7"));
             });
 
-            Assert.Equal(new[] { "N9082A-Z3", "N9082C-BETA", "N9082C-TRL", "N9082C-Z5", "N9082C-Z5FP", "N9082C-Z5TP", "N9082C-Z6", "N9082C-Z6FP", "N9082C-Z6TP", TestHost.Model },
+            Assert.Equal(new[] { TestHost.Model, "N9192A-Z3", "N9192C-BETA", "N9192C-TRL", "N9192C-Z5", "N9192C-Z5FP", "N9192C-Z5TP", "N9192C-Z6", "N9192C-Z6FP", "N9192C-Z6TP" },
                 Features(catalog));
             // One trial bundle per base, holding what every bundle of that base holds.
-            var trial = (PhysicalLicenseBundleCreateInfo)Entry(catalog, "N9082C-TRL");
+            var trial = (PhysicalLicenseBundleCreateInfo)Entry(catalog, "N9192C-TRL");
             Assert.Equal("Z5 (Trial)", trial.Description);
-            Assert.Equal(new[] { "N9082A-Z8", "N9082A-Z9" }, trial.BundledLicenses.Keys.Select(e => e.Feature));
-            Assert.Equal(2, ((PhysicalLicenseBundleCreateInfo)Entry(catalog, "N9082C-BETA")).BundledLicenses.Count);
+            Assert.Equal(new[] { "N9192A-Z8", "N9192A-Z9" }, trial.BundledLicenses.Keys.Select(e => e.Feature));
+            Assert.Equal(2, ((PhysicalLicenseBundleCreateInfo)Entry(catalog, "N9192C-BETA")).BundledLicenses.Count);
             Assert.True(Entry(catalog, TestHost.Model).IsModelBasedBundle);
         }
 
@@ -259,12 +259,12 @@ namespace Security.Tests
             {
                 foreach (string version in new[] { "2023.1201", "2024.0601", "2025.0601" })
                 {
-                    c.AddFeature("N9083A-Z1", version, "Z1", info.GetLevel("A", "Z1"));
+                    c.AddFeature("N9193A-Z1", version, "Z1", info.GetLevel("A", "Z1"));
                 }
             }));
 
             Assert.Equal(new[] { 0, 1, 2 }, new[] { "2023.1201", "2024.0601", "2025.0601" }
-                .Select(v => TestHost.Handler.GetPhysicalLicenseInfo(new PhysicalLicenseKey("N9083A-Z1", v)).EnhancementLevel));
+                .Select(v => TestHost.Handler.GetPhysicalLicenseInfo(new PhysicalLicenseKey("N9193A-Z1", v)).EnhancementLevel));
         }
 
         [Fact]
@@ -289,14 +289,14 @@ namespace Security.Tests
             // The catalog takes the levels of each generation and enhancement feature.
             CatalogTests catalog = Catalog(c =>
             {
-                c.AddEnhancementFeatures("9084", info);
-                c.AddModelBasedMulitTierFeatureWithOptionCombos("9085", "Z2", "Z2", Version_1_000, info);
+                c.AddEnhancementFeatures("9194", info);
+                c.AddModelBasedMulitTierFeatureWithOptionCombos("9195", "Z2", "Z2", Version_1_000, info);
             });
-            Assert.Equal(1, Level(Entry(catalog, "N9084A-Z1FP"), "2025.0228"));
-            Assert.Equal("Z enhancement", Entry(catalog, "N9084A-Z1").Description);
-            Assert.Equal(int.MaxValue, Level(Entry(catalog, "N9084A-TRL"), "2025.0228"));
-            Assert.Equal(3, Level(Entry(catalog, "N9085B-Z2TP"), "2025.0301"));
-            Assert.Equal(2, Level(Entry(catalog, "N9085A-TRL"), "1.000"));
+            Assert.Equal(1, Level(Entry(catalog, "N9194A-Z1FP"), "2025.0228"));
+            Assert.Equal("Z enhancement", Entry(catalog, "N9194A-Z1").Description);
+            Assert.Equal(int.MaxValue, Level(Entry(catalog, "N9194A-TRL"), "2025.0228"));
+            Assert.Equal(3, Level(Entry(catalog, "N9195B-Z2TP"), "2025.0301"));
+            Assert.Equal(2, Level(Entry(catalog, "N9195A-TRL"), "1.000"));
         }
 
         [Fact]
