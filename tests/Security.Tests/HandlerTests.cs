@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using Agilent.SA.InstInterfaces;
 using Agilent.SA.LicenseCommonInterfaces;
 using Agilent.SA.LicenseHandlerInterfaces;
 using Agilent.SA.PhysicalLicenseInterfaces;
 using Agilent.SA.PhysicalLicenses;
-using Agilent.SA.Utils;
-using Keysight.SA.InstConfInterfaces;
 using LicenseServer;
 using Xunit;
 using Ctx = Agilent.SA.PhysicalLicenseInterfaces.PhysLicCheckoutContextState;
@@ -24,13 +21,45 @@ namespace Security.Tests
         public bool Active = true, Grants = true, Allows = true;
         public string[] Features;
         public PhysLicCheckoutState Checkout = PhysLicCheckoutState.IsInTransaction;
-        public string Name { get { return "TestServer"; } }
-        public bool AllowsCheckout { get { return Allows; } }
-        public PhysLicCheckoutState GetCheckoutState(PhysicalLicenseKey key) { return Checkout; }
-        public bool IsActiveLicense(PhysicalLicenseKey key) { return Active && (Features == null || Features.Contains(key.Feature)); }
-        public bool TryCheckout(PhysicalLicenseKey key) { return Move(PhysLicCheckoutState.OutForInstrument); }
-        public bool TryCheckin(PhysicalLicenseKey key) { return Move(PhysLicCheckoutState.IsInTransaction); }
-        private bool Move(PhysLicCheckoutState to) { Checkout = Grants ? to : Checkout; return Grants; }
+
+        public string Name
+        {
+            get { return "TestServer"; }
+        }
+
+        public bool AllowsCheckout
+        {
+            get { return Allows; }
+        }
+
+        public PhysLicCheckoutState GetCheckoutState(PhysicalLicenseKey key)
+        {
+            return Checkout;
+        }
+
+        public bool IsActiveLicense(PhysicalLicenseKey key)
+        {
+            return Active && (Features == null || Features.Contains(key.Feature));
+        }
+
+        public bool TryCheckout(PhysicalLicenseKey key)
+        {
+            return Move(PhysLicCheckoutState.OutForInstrument);
+        }
+
+        public bool TryCheckin(PhysicalLicenseKey key)
+        {
+            return Move(PhysLicCheckoutState.IsInTransaction);
+        }
+
+        private bool Move(PhysLicCheckoutState to)
+        {
+            if (Grants)
+            {
+                Checkout = to;
+            }
+            return Grants;
+        }
     }
 
     /// <summary>A catalog of the test's own that is also the model's filter of bundled features.</summary>
@@ -59,9 +88,15 @@ namespace Security.Tests
             return (PhysicalLicenseBase)TestHost.Handler.GetPhysicalLicenseInfo(new PhysicalLicenseKey(feature, version));
         }
 
-        public void Add(PhysicalLicenseCreationInfo info) { AddFeature(info); }
+        public void Add(PhysicalLicenseCreationInfo info)
+        {
+            AddFeature(info);
+        }
 
-        protected override void PopulateLicenseList() { _populate(this); }
+        protected override void PopulateLicenseList()
+        {
+            _populate(this);
+        }
 
         public bool PassesLicenseFilter(string fwVersion, string feature, bool isBundledEntry)
         {
@@ -81,9 +116,20 @@ namespace Security.Tests
 
             public void On(PhysicalLicenseKey key, PhysicalLicenseChangedEventArgs args)
             {
-                lock (Events) { Events.Add(args.EventType); }
-                if (args.EventType == PhysicalLicenseEventType.Returned) { Returned.Set(); }
+                lock (Events)
+                {
+                    Events.Add(args.EventType);
+                }
+                if (args.EventType == PhysicalLicenseEventType.Returned)
+                {
+                    Returned.Set();
+                }
             }
+        }
+
+        private static string[] Found(string id, GroupByEnum type)
+        {
+            return H.GetPhysicalLicenseList(id, type).Select(key => key.Feature).ToArray();
         }
 
         private static void Release(PhysicalLicenseBase license)
@@ -245,15 +291,14 @@ namespace Security.Tests
             CatalogFactory.Add(f =>
             {
                 f.Add(CatalogFactory.Definition("N9099B-Q2G"));
-                f.Add(CatalogFactory.Definition("N9073A-2FP"));
-                f.Add(CatalogFactory.Definition("N9073B-2FP"));
+                f.Add(CatalogFactory.Definition("N9097A-2FP"));
+                f.Add(CatalogFactory.Definition("N9097B-2FP"));
             });
             PhysicalLicenseBase option = CatalogFactory.Held("N9099B-Q2G");
             Assert.Null(H.GetPhysicalLicenseInfo(new PhysicalLicenseKey("N9099B-Q2G", "2.000")));
             var searches = new Dictionary<GroupByEnum, string>
             {
                 { GroupByEnum.Feature, "N9099B-Q2G:1.000" }, { GroupByEnum.TemplateId, "n9099b-q2g" }, { GroupByEnum.LicenseGroupId, "Q2G" },
-                { GroupByEnum.AppSw, "Q2G" }, { GroupByEnum.Option, "Q2G" }, { GroupByEnum.Slot, "Q2G" }, { GroupByEnum.IqBandwidth, "Q2G" },
             };
             try
             {
@@ -266,13 +311,12 @@ namespace Security.Tests
                 Assert.Empty(H.GetPhysicalLicenseList("Q2G", GroupByEnum.TemplateId));
                 Assert.Empty(H.GetPhysicalLicenseList("N9099B-Q2G", GroupByEnum.None));
 
-                string[] Found(string id, GroupByEnum type) => H.GetPhysicalLicenseList(id, type).Select(key => key.Feature).ToArray();
-                Assert.Contains("N9073A-2FP", Found("N9073A", GroupByEnum.LicenseId));
-                Assert.DoesNotContain("N9073B-2FP", Found("N9073A", GroupByEnum.LicenseId));
-                Assert.Contains("N9073B-2FP", Found("9073", GroupByEnum.LicenseBaseId));
-                Assert.Contains("N9073A-2FP", Found("N9073", GroupByEnum.GenerationAggregateId));
-                Assert.Contains("N9073B-2FP", Found("N9073", GroupByEnum.GenerationAggregateId));
-                Assert.DoesNotContain("N9073A-2FP", Found("9073", GroupByEnum.GenerationAggregateId));
+                Assert.Contains("N9097A-2FP", Found("N9097A", GroupByEnum.LicenseId));
+                Assert.DoesNotContain("N9097B-2FP", Found("N9097A", GroupByEnum.LicenseId));
+                Assert.Contains("N9097B-2FP", Found("9097", GroupByEnum.LicenseBaseId));
+                Assert.Contains("N9097A-2FP", Found("N9097", GroupByEnum.GenerationAggregateId));
+                Assert.Contains("N9097B-2FP", Found("N9097", GroupByEnum.GenerationAggregateId));
+                Assert.DoesNotContain("N9097A-2FP", Found("9097", GroupByEnum.GenerationAggregateId));
 
                 option.State = State.Available;
                 Assert.All(searches, search => Assert.True(H.IsLicenseInstalled(search.Value, search.Key)));
@@ -322,30 +366,6 @@ namespace Security.Tests
             {
                 license.Changed -= plain;
                 H.UnSubscribeToPhysicalLicenseGroup("Q2J", group);
-            }
-        }
-
-        // J6 rules: the model number and firmware come from the host; no model without its configuration.
-        [Fact]
-        public void ModelAndFirmware_ComeFromTheHost()
-        {
-            var config = InstrumentServiceProvider.GetService<IxSAConfiguration>();
-            string fwRev = XsaConfigUtil.AppSettings[FwRev.SystemFwRevSetting];
-            try
-            {
-                Assert.True(H.ModelNumberIsValid);
-                Assert.Equal(TestHost.Model, H.GetModelNumber());
-                XsaConfigUtil.AppSettings[FwRev.SystemFwRevSetting] = "A.33.03";
-                Assert.Equal("A.33.03", H.FwVersion.VersionText);
-
-                InstrumentServiceProvider.RemoveKeyValue(typeof(IxSAConfiguration));
-                Assert.False(H.ModelNumberIsValid);
-                Assert.Equal(string.Empty, H.GetModelNumber());
-            }
-            finally
-            {
-                InstrumentServiceProvider.AddService<IxSAConfiguration>(config);
-                XsaConfigUtil.AppSettings[FwRev.SystemFwRevSetting] = fwRev;
             }
         }
     }

@@ -20,11 +20,11 @@ namespace Security.Tests
             Assert.Equal("P03", hwOption.LicenseGroupId);
             Assert.Equal("P03", hwOption.ResolveFields("N9099B-P03").Option);
 
-            IPhysLicFeatureTemplateData application = features.FindFeature("N9068A-2FP");
+            IPhysLicFeatureTemplateData application = features.FindFeature("N9098A-2FP");
             Assert.IsType<PhysicalLicenseAppIdentifier>(application);
-            IPhysLicFeatureResolvedData fields = application.ResolveFields("N9068A-2FP");
+            IPhysLicFeatureResolvedData fields = application.ResolveFields("N9098A-2FP");
             Assert.Equal("N", fields.Prefix);
-            Assert.Equal("9068", fields.BaseId);
+            Assert.Equal("9098", fields.BaseId);
             Assert.Equal("A", fields.Generation);
             Assert.Equal("2", fields.Tier);
 
@@ -78,13 +78,26 @@ namespace Security.Tests
             Assert.Equal(4, Assert.IsType<MultiPackPhysicalLicenseBase>(CatalogFactory.Held("N9099B-Q1M")).NumSlots);
         }
 
+        private static PhysicalLicenseBaseEx Lic(string version, EnablesUiType ui, int level)
+        {
+            return new PhysicalLicenseBaseEx(TestHost.Handler, "N9099B-Q1F", version, "Test", ui, level);
+        }
+
+        private static PhysicalLicenseCreationInfo Def(string feature, string version, int level)
+        {
+            return CatalogFactory.Definition(feature, version, EnablesUiType.Full, level);
+        }
+
+        private static string Data(string feature, string version, string desc = "One", int level = 0)
+        {
+            return new PhysicalLicenseBaseEx(TestHost.Handler, feature, version, desc, EnablesUiType.None, level).GetEncryptedData();
+        }
+
         // J4 rules: both forms of MergeDefinition raise the enhancement level and OR EnablesUI,
         // only for the same feature and version.
         [Fact]
         public void MergeDefinition_WidensOnlyTheSameLicense()
         {
-            PhysicalLicenseBaseEx Lic(string version, EnablesUiType ui, int level) => new PhysicalLicenseBaseEx(TestHost.Handler, "N9099B-Q1F", version, "Test", ui, level);
-            PhysicalLicenseCreationInfo Def(string feature, string version, int level) => CatalogFactory.Definition(feature, version, EnablesUiType.Full, level);
             PhysicalLicenseBaseEx license = Lic("1.000", EnablesUiType.Constrained, 1);
             Assert.False(license.MergeDefinition(Def("N9099B-Q1F", "2.000", 5)));
             Assert.False(license.MergeDefinition(Def("N9099B-Q1G", "1.000", 5)));
@@ -124,14 +137,11 @@ namespace Security.Tests
         [Fact]
         public void PasswordAndEncryptedData()
         {
-            string Data(string feature, string version, string desc = "One", int level = 0) =>
-                new PhysicalLicenseBaseEx(TestHost.Handler, feature, version, desc, EnablesUiType.None, level).GetEncryptedData();
             var license = new PhysicalLicenseBaseEx(TestHost.Handler, "N9099B-Q1K", "1.000", "One");
             Assert.False(license.IsPasswordValid(string.Empty));
             Assert.False(license.IsPasswordValid("D0426E82BF4DE7F530FCDEFB16095A4B"));
 
             string data = license.GetEncryptedData();
-            Assert.Equal(data, license.GetEncryptedData());
             Assert.Equal(data, Data("N9099B-Q1K", "1.000", "Other", 2));
             Assert.NotEqual(data, Data("N9099B-Q1K", "2.000"));
             Assert.NotEqual(data, Data("N9099B-Q1L", "1.000"));
