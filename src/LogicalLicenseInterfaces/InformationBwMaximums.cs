@@ -31,18 +31,6 @@ namespace Agilent.SA.BaseTypes
             BbiqComplex = bbiqComplex;
         }
 
-        /// <summary>
-        /// Copy constructor
-        /// </summary>
-        /// <param name="other">Other object to copy</param>
-        public InformationBwMaximums(InformationBwMaximums other)
-        {
-            NarrowRF = other.NarrowRF;
-            WideRF = other.WideRF;
-            BbiqReal = other.BbiqReal;
-            BbiqComplex = other.BbiqComplex;
-        }
-
         public double NarrowRF { get; private set; }
         public double WideRF { get; private set; }
         public double BbiqReal { get; private set; }

@@ -33,17 +33,6 @@ namespace Agilent.SA.LogicalLicenseInterfaces
             MinExternalLoss = minExternalLoss;
         }
 
-        /// <summary>
-        /// Copy constructor
-        /// </summary>
-        /// <param name="other">Other object to copy</param>
-        public MpaPortBalanceInfo(MpaPortBalanceInfo other)
-        {
-            MaxPortImbalance = other.MaxPortImbalance;
-            MaxExternalLoss = other.MaxExternalLoss;
-            MinExternalLoss = other.MinExternalLoss;
-        }
-
         public double MaxPortImbalance { get; private set; }
         public double MaxExternalLoss { get; private set; }
         public double MinExternalLoss { get; private set; }

@@ -25,16 +25,6 @@ namespace Agilent.SA.LogicalLicenseInterfaces
             MaxDutOutputs = maxDutOutputs;
         }
 
-        /// <summary>
-        /// Copy constructor
-        /// </summary>
-        /// <param name="other">Other object to copy</param>
-        public TrueMimoMaximums(TrueMimoMaximums other)
-        {
-            MaxDutInputs = other.MaxDutInputs;
-            MaxDutOutputs = other.MaxDutOutputs;
-        }
-
         public int MaxDutInputs { get; private set; }
         public int MaxDutOutputs { get; private set; }
 
