@@ -44,24 +44,9 @@ namespace Agilent.SA.PhysicalLicenseInterfaces
             get { return _feature; }
         }
 
-        public string Version
-        {
-            get { return _version; }
-        }
-
         public PhysicalLicenseKey Key
         {
             get { return _key; }
-        }
-
-        public string Description
-        {
-            get { return _description; }
-        }
-
-        public PhysicalLicenseOS RequiredOS
-        {
-            get { return _requiredOS; }
         }
 
         /// <summary>
