@@ -30,9 +30,7 @@ namespace Agilent.SA.PhysicalLicenseInterfaces
             PhysicalLicenseState status, string expirationDate, string description, bool transportable,
             EnablesUiType enablesUI, int enhancementLevel)
         {
-            LicenseKey = licenseKey;
             Feature = feature ?? string.Empty;
-            Id = id ?? string.Empty;
             Version = version ?? string.Empty;
             _key = new PhysicalLicenseKey(Feature, Version);
             State = status;
@@ -50,16 +48,6 @@ namespace Agilent.SA.PhysicalLicenseInterfaces
         {
             return (state == PhysicalLicenseState.Available) || (state == PhysicalLicenseState.EnabledInUse);
         }
-
-        /// <summary>
-        /// The key string of the installed license, if known.
-        /// </summary>
-        public string LicenseKey { get; private set; }
-
-        /// <summary>
-        /// Id of the feature's template.
-        /// </summary>
-        public string Id { get; private set; }
 
         public string ExpirationDate { get; private set; }
 
