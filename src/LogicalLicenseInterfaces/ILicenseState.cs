@@ -7,15 +7,6 @@ namespace Agilent.SA.LogicalLicenseInterfaces
     /// </summary>
     public interface IBaseLicenseState
     {
-        /// <summary>
-        /// Clears every flag.
-        /// </summary>
-        void Initialize();
-
-        /// <summary>
-        /// True when no flag is licensed.
-        /// </summary>
-        bool IsNoneType();
     }
 
     /// <summary>
@@ -25,24 +16,5 @@ namespace Agilent.SA.LogicalLicenseInterfaces
     public interface ILicenseState<TEnum>
         where TEnum : struct, IComparable, IFormattable, IConvertible
     {
-        /// <summary>
-        /// The value with no flag licensed.
-        /// </summary>
-        TEnum NoneValue { get; }
-
-        /// <summary>
-        /// Clears the given flags.
-        /// </summary>
-        void ClearLicense(TEnum licenseFlag);
-
-        /// <summary>
-        /// True when all the given flags are licensed.
-        /// </summary>
-        bool IsLicensed(TEnum licenseFlag);
-
-        /// <summary>
-        /// Sets the given flags.
-        /// </summary>
-        void SetLicense(TEnum licenseFlag);
     }
 }
