@@ -1,6 +1,3 @@
-using System;
-using Agilent.SA.LicenseCommonInterfaces;
-
 namespace Agilent.SA.LogicalLicenseInterfaces
 {
     /// <summary>
@@ -15,50 +12,21 @@ namespace Agilent.SA.LogicalLicenseInterfaces
     }
 
     /// <summary>
-    /// What a logical license tells about itself: feature, availability, version and property.
+    /// What a logical license tells about itself: whether it is licensed.
     /// </summary>
     public interface ILogicalLicenseInfo
     {
         /// <summary>
-        /// The feature string.
-        /// </summary>
-        string Feature { get; }
-
-        /// <summary>
-        /// The version of the physical license that enables the feature.
-        /// </summary>
-        PhysicalLicenseVersion Version { get; }
-
-        /// <summary>
         /// True while the feature is licensed.
         /// </summary>
         bool State { get; }
-
-        /// <summary>
-        /// The value the license holds besides its state.
-        /// </summary>
-        ILogicalLicensePropertyBase Property { get; }
-
-        /// <summary>
-        /// The feature as shown to the user.
-        /// </summary>
-        string DisplayFeature { get; }
-
-        /// <summary>
-        /// The license id.
-        /// </summary>
-        string Id { get; }
     }
 
     /// <summary>
-    /// A logical license: its info plus an event when its state, property or version changes.
+    /// A logical license.
     /// </summary>
     public interface ILogicalLicense : ILogicalLicenseInfo
     {
-        /// <summary>
-        /// Raised with a LogicalLicenseChangedEventArgs when the license changes.
-        /// </summary>
-        event EventHandler Changed;
     }
 
     /// <summary>
