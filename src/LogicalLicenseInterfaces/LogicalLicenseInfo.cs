@@ -13,7 +13,6 @@ namespace Agilent.SA.LogicalLicenseInterfaces
             Version = version;
             State = state;
             Property = property;
-            DisplayFeature = displayFeature;
             Id = id;
         }
 
@@ -24,8 +23,6 @@ namespace Agilent.SA.LogicalLicenseInterfaces
         public bool State { get; private set; }
 
         public ILogicalLicensePropertyBase Property { get; private set; }
-
-        public string DisplayFeature { get; private set; }
 
         public string Id { get; private set; }
 
