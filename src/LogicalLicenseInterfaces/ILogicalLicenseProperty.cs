@@ -25,11 +25,6 @@ namespace Agilent.SA.LogicalLicenseInterfaces
         Type ValueType { get; }
 
         /// <summary>
-        /// True while the value equals the default value (nothing licensed).
-        /// </summary>
-        bool IsDefaultValue { get; }
-
-        /// <summary>
         /// The value the given physical license key gives, boxed.
         /// </summary>
         object GetValueAsObject(PhysicalLicenseKey licenseKey);
@@ -38,11 +33,6 @@ namespace Agilent.SA.LogicalLicenseInterfaces
         /// Returns the value to its default.
         /// </summary>
         void Reset();
-
-        /// <summary>
-        /// Merges the value of another property of the same value type; true if the value changed.
-        /// </summary>
-        bool Update(ILogicalLicensePropertyBase other);
     }
 
     /// <summary>
@@ -57,11 +47,6 @@ namespace Agilent.SA.LogicalLicenseInterfaces
         T Value { get; }
 
         /// <summary>
-        /// The value with nothing licensed.
-        /// </summary>
-        T DefaultValue { get; }
-
-        /// <summary>
         /// The value the given physical license key gives.
         /// </summary>
         T GetValue(PhysicalLicenseKey licenseKey);
@@ -70,16 +55,6 @@ namespace Agilent.SA.LogicalLicenseInterfaces
         /// A copy of the current value that does not share state with the property.
         /// </summary>
         T CopyValue();
-
-        /// <summary>
-        /// Orders by value.
-        /// </summary>
-        int CompareTo(ILogicalLicenseProperty<T> other);
-
-        /// <summary>
-        /// Merges the value of the other property; true if the value changed.
-        /// </summary>
-        bool Update(ILogicalLicenseProperty<T> other);
 
         /// <summary>
         /// Merges a value that the named key gives; true if the value changed.
