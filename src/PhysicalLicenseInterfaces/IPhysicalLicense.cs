@@ -42,7 +42,6 @@ namespace Agilent.SA.PhysicalLicenseInterfaces
         PhysicalLicenseBundleEntryInfo[] BundledHwLicenses { get; }
         bool IsValid();
         void Validate();
-        void Notify(PhysicalLicenseEventType eventType);
         bool MergeDefinition(IPhysicalLicenseCreationInfo other);
     }
 
@@ -52,8 +51,6 @@ namespace Agilent.SA.PhysicalLicenseInterfaces
     public interface IPhysicalLicenseCreationInfo : IPhysicalLicBaseInfo, IComparable
     {
         EnhancementVersionToLevelTable EnhancementLevel { get; }
-        bool AvailableOnThisOS { get; }
-        bool MergeDefinition(IPhysicalLicenseCreationInfo other);
         IPhysicalLicense CreateInstance(ILicenseHandler licenseHandler, string installedLicenseVersion);
     }
 
