@@ -25,9 +25,6 @@ namespace Agilent.SA.PhysicalLicenseInterfaces
         bool UsesOption { get; }
         bool UsesStandardOptions { get; }
         bool UsesTier { get; }
-        bool IsSoftwareLicense { get; }
-        bool IsSupportContractCapable { get; }
-        bool IsPredefined { get; }
         string Summary { get; }
         IPhysLicFeatureResolvedData ResolveFields(string feature);
     }
@@ -40,22 +37,14 @@ namespace Agilent.SA.PhysicalLicenseInterfaces
         string Feature { get; }
         string Prefix { get; }
         string BaseId { get; }
-        string HwAccessType { get; }
         string Generation { get; }
         string Tier { get; }
         string Option { get; }
-        string LicenseGroupId { get; }
-        LicenseSpecialGroupEnum LicenseSpecialGroup { get; }
         bool UsesPrefix { get; }
-        bool UsesHwAccessType { get; }
-        bool HwAccessTypeIsDynamic { get; }
         bool UsesGeneration { get; }
         bool UsesTier { get; }
         bool UsesOption { get; }
-        bool IsSoftwareLicense { get; }
-        bool IsSupportContractCapable { get; }
         HwAccessAllowedType HwAccessAllowed { get; }
-        string Summary { get; }
     }
 
     /// <summary>
