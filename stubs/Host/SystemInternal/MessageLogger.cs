@@ -1,7 +1,6 @@
 // Stand-in for the instrument application's event-log publisher (Agilent.SA.SystemInternal):
-// traces and keeps what it publishes instead of writing the Windows event log.
+// traces what it publishes instead of writing the Windows event log.
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 
 namespace Agilent.SA.SystemInternal
@@ -13,28 +12,11 @@ namespace Agilent.SA.SystemInternal
     {
         private static readonly MessageLogger _instance = new MessageLogger();
 
-        private readonly List<string> _entries = new List<string>();
-        private readonly object _stateLock = new object();
-
         private MessageLogger()
         {
         }
 
         public static MessageLogger Instance { get { return _instance; } }
-
-        /// <summary>
-        /// The entries published so far, oldest first, each as "type: message" (a copy).
-        /// </summary>
-        public IReadOnlyList<string> Entries
-        {
-            get
-            {
-                lock (_stateLock)
-                {
-                    return _entries.ToArray();
-                }
-            }
-        }
 
         public void PublishData(string message, EventLogEntryType entryType)
         {
@@ -48,10 +30,6 @@ namespace Agilent.SA.SystemInternal
 
         private void Publish(string entry)
         {
-            lock (_stateLock)
-            {
-                _entries.Add(entry);
-            }
             Trace.WriteLine(entry, "MessageLogger");
         }
     }
