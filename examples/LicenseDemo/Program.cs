@@ -24,7 +24,7 @@ namespace LicenseDemo
             AddFeature(ModelNumber + "-RF4", Version_1_000, "RF input 4");
             AddFeature(ModelNumber + "-503", Version_1_000, "Frequency range to 3.6 GHz");
             AddFeature(ModelNumber + "-T03", Version_1_000, "Tracking generator, 3 GHz");
-            AddFeatureWithOptionCombos("N9063A-1", "Analog demodulation", Version_1_000, EnablesUiType.Full);
+            AddFeatureWithOptionCombos("N6141A-1", "EMC Emissions", Version_1_000, EnablesUiType.Full);
         }
     }
 
