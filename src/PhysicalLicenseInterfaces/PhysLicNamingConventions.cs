@@ -8,7 +8,7 @@ namespace Agilent.SA.PhysicalLicenseInterfaces
 {
     /// <summary>
     /// How license features are named on the running instrument model: the application prefixes
-    /// (such as "N" in "N9068A"), the standard option suffixes, the generation letters and the
+    /// (such as "N" in "N9060A"), the standard option suffixes, the generation letters and the
     /// HW-access codes. The model number is read on every call from the IxSAConfiguration service;
     /// a missing service or an unlisted model gets the X-Series defaults.
     /// </summary>
@@ -41,7 +41,7 @@ namespace Agilent.SA.PhysicalLicenseInterfaces
         }
 
         /// <summary>
-        /// A standard option suffix, such as "FP" in "N9068A-2FP", and the text it adds to the
+        /// A standard option suffix, such as "FP" in "N9060A-2FP", and the text it adds to the
         /// description. An empty suffix stands for the option without suffix.
         /// </summary>
         public sealed class StdOptionSuffixEntry
@@ -157,7 +157,7 @@ namespace Agilent.SA.PhysicalLicenseInterfaces
             // UXM: "T" prefix, essential firmware T7515A.
             new ModelNaming(new[] { "E7515A", "E7515B" }, new[] { "T", "N" }, XSeriesSuffixes, InstrumentHwAccess),
             // UXA: "U" prefix, essential firmware U9060A.
-            new ModelNaming(new[] { "N9040B", "N9041B", "N9042B" }, new[] { "U", "N" }, XSeriesSuffixes, InstrumentHwAccess),
+            new ModelNaming(new[] { "N9040B", "N9041B" }, new[] { "U", "N" }, XSeriesSuffixes, InstrumentHwAccess),
             // PXA: "V" prefix, essential firmware V9060A / V9060B.
             new ModelNaming(new[] { "N9030A", "N9030B" }, new[] { "V", "N" }, XSeriesSuffixes, InstrumentHwAccess),
             // VXT: standard option "V", spelled "VXT" too.

@@ -19,7 +19,7 @@ namespace Agilent.SA.PhysicalLicenseInterfaces
         private readonly bool _isHwFeature;
 
         /// <param name="feature">the bundled feature, for example "N9099B-P03"; for a model-based
-        /// bundle the application number without its model prefix, for example "9068A-2FP"</param>
+        /// bundle the application number without its model prefix, for example "9060A-2FP"</param>
         /// <param name="version">the bundled version; "*" takes the version of the bundle</param>
         /// <param name="description">description of the bundled feature</param>
         /// <param name="requiredOS">the OS the entry is available on; None means no requirement</param>
@@ -84,7 +84,7 @@ namespace Agilent.SA.PhysicalLicenseInterfaces
 
         /// <summary>
         /// Puts the model's application prefix in front of the feature, for example "N" makes
-        /// "9068A-2FP" into "N9068A-2FP". Hardware options are named by the model itself and stay
+        /// "9060A-2FP" into "N9060A-2FP". Hardware options are named by the model itself and stay
         /// as they are. Changes the order of the entry, so call it only before the entry joins a bundle.
         /// </summary>
         public void AddModelIdentifier(string prefix)
