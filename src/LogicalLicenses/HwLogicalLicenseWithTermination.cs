@@ -279,6 +279,7 @@ namespace Agilent.SA.LogicalLicenses
             while (!_exiting)
             {
                 TimeSpan waitAmount = TimeSpan.Zero;
+                int timeout = 0;
                 lock (_termStaticStateLock)
                 {
                     // With no earliest entry there is nothing to count down, so the thread ends.
@@ -288,9 +289,9 @@ namespace Agilent.SA.LogicalLicenses
                     }
 
                     waitAmount = _earliestForceExit.ForceExitTime - DateTime.Now;
+                    timeout = ComputeWaitMS();
                 }
 
-                int timeout = ComputeWaitMS();
                 if (DebugSwitch.TraceVerbose)
                 {
                     Trace.WriteLine
@@ -369,8 +370,8 @@ namespace Agilent.SA.LogicalLicenses
 
         /// <summary>
         /// Milliseconds until the earliest entry's next unissued message is due, at least 1000, at
-        /// most the time left before exit, capped at 30 minutes. Example: exit in 3 h with the 5 h
-        /// message issued: wait is 1 h, until the 2 h message.
+        /// most the time left before exit (0 once it has passed), capped at 30 minutes. Example:
+        /// exit in 3 h with the 5 h message issued: wait is 1 h, until the 2 h message.
         /// </summary>
         static int ComputeWaitMS()
         {
@@ -395,11 +396,11 @@ namespace Agilent.SA.LogicalLicenses
                     }
                 }
 
-                // Once past the exit time this is negative or zero.
+                // Once past the exit time this is negative or zero, and the wait is then zero.
                 int msToExit = (int)Math.Ceiling((_earliestForceExit.ForceExitTime - DateTime.Now).TotalMilliseconds);
                 if (msToWait > msToExit)
                 {
-                    msToWait = msToExit;
+                    msToWait = Math.Max(msToExit, 0);
                 }
             }
             if (msToWait > MaxWaitBeforeStatusCheck)
@@ -421,22 +422,25 @@ namespace Agilent.SA.LogicalLicenses
             logMsg.Append("Forcing exit due to removal or expiration of the following:");
             diagMsg.Append("Forcing exit due to removal or expiration of the following: ");
             bool appendComma = true;
-            foreach (TerminationEntry entry in _expiredLicenses)
+            lock (_termStaticStateLock)
             {
-                logMsg.AppendLine();
-                logMsg.AppendFormat("{0}:{1} - {2}, exit by {3}", 
-                    entry.License.Feature, entry.License.VersionText, entry.License.DisplayFeature, entry.ForceExitTime.ToString());
+                foreach (TerminationEntry entry in _expiredLicenses)
+                {
+                    logMsg.AppendLine();
+                    logMsg.AppendFormat("{0}:{1} - {2}, exit by {3}", 
+                        entry.License.Feature, entry.License.VersionText, entry.License.DisplayFeature, entry.ForceExitTime.ToString());
 
-                // Format: FeatureName:Version description,
-                if (appendComma)
-                {
-                    appendComma = false;
+                    // Format: FeatureName:Version description,
+                    if (appendComma)
+                    {
+                        appendComma = false;
+                    }
+                    else
+                    {
+                        diagMsg.Append(", ");
+                    }
+                    diagMsg.AppendFormat("{0}:{1}", entry.License.Feature, entry.License.VersionText);
                 }
-                else
-                {
-                    diagMsg.Append(", ");
-                }
-                diagMsg.AppendFormat("{0}:{1}", entry.License.Feature, entry.License.VersionText);
             }
             MessageLogger.Instance.PublishData(logMsg.ToString(), EventLogEntryType.Warning);
 
@@ -589,7 +593,7 @@ namespace Agilent.SA.LogicalLicenses
                                 {
                                     msg.Append(", ");
                                 }
-                                msg.AppendFormat("", messageItem.TimeBeforeExit);
+                                msg.AppendFormat("{0}", messageItem.TimeBeforeExit);
                             }
                         }
                     }

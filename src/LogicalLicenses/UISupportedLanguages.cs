@@ -130,7 +130,7 @@ namespace Agilent.SA.LogicalLicenses
 
         /// <summary>
         /// Also serves as the lock object for this instance. Every read and write of the set
-        /// happens under this lock, except in ToString and CompareTo.
+        /// happens under this lock, except in CompareTo.
         /// </summary>
         private SortedList<KnownLanguage, CultureInfo> m_validCultures = new SortedList<KnownLanguage, CultureInfo>();
 
@@ -267,19 +267,21 @@ namespace Agilent.SA.LogicalLicenses
         }
 
         /// <summary>
-        /// Lists enum member names, not culture names, e.g. "English,Chinese", and reads the set
-        /// without taking its lock.
+        /// Lists enum member names, not culture names, e.g. "English,Chinese".
         /// </summary>
         public override string ToString()
         {
             var val = new StringBuilder();
-            foreach (var key in this.m_validCultures.Keys)
+            lock (this.m_validCultures)
             {
-                if (val.Length > 0)
+                foreach (var key in this.m_validCultures.Keys)
                 {
-                    val.Append(",");
+                    if (val.Length > 0)
+                    {
+                        val.Append(",");
+                    }
+                    val.Append(key.ToString());
                 }
-                val.Append(key.ToString());
             }
             return val.ToString();
         }
