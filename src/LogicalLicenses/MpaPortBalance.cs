@@ -13,7 +13,7 @@ namespace Agilent.SA.LogicalLicenses
 		internal const string PortBalance1_OPTION_CODE = "PB1";
 		internal const string PortBalance2_OPTION_CODE = "PB2";
         internal const string RFO_OPTION_CODE = "RFO";
-		private MpaPortBalanceProperty _mpsPortBalanceProperty;
+		private MpaPortBalanceProperty _mpaPortBalanceProperty;
 
 		public MpaPortBalance()
 		{
@@ -40,14 +40,14 @@ namespace Agilent.SA.LogicalLicenses
 		{
 			// Valid only after CreatePropertyAndEvaluator has run, since that is where the backing
 			// property is assigned.
-			get { return _mpsPortBalanceProperty.Value; }
+			get { return _mpaPortBalanceProperty.Value; }
 		}
 
 		protected override void CreatePropertyAndEvaluator(out ILogicalLicensePropertyBase property, out LogicalLicenseEvaluatorBase evaluator)
 		{
-			_mpsPortBalanceProperty = new MpaPortBalanceProperty(GetType().Name);
-			property = _mpsPortBalanceProperty;
-			evaluator = new LogicalLicenseEvaluator<MpaPortBalanceInfo, MpaPortBalanceProperty>(_mpsPortBalanceProperty);
+			_mpaPortBalanceProperty = new MpaPortBalanceProperty(GetType().Name);
+			property = _mpaPortBalanceProperty;
+			evaluator = new LogicalLicenseEvaluator<MpaPortBalanceInfo, MpaPortBalanceProperty>(_mpaPortBalanceProperty);
 		}
 	}
 }

@@ -18,7 +18,7 @@ namespace Agilent.SA.LogicalLicenses
 
 		protected override NoiseFloorExtensionType DetermineLicenseKeyValue(PhysicalLicenseKey licenseKey)
 		{
-			NoiseFloorExtensionType niseinfo = NoiseFloorExtensionType.NO_NOISE_FLOOR_EXTENSIONS;
+			NoiseFloorExtensionType extensionFlags = NoiseFloorExtensionType.NO_NOISE_FLOOR_EXTENSIONS;
 
 			IPhysicalLicenseInfo licenseInfo = LicenseHandler.GetPhysicalLicenseInfo(licenseKey);
 			// A key that does not use an option maps to the empty string, which matches neither
@@ -29,13 +29,13 @@ namespace Agilent.SA.LogicalLicenses
 			// the value unchanged.
 			if (option == NoiseFloorExtension.Nf2_OPTION_CODE)
 			{
-				niseinfo = CombineValues(niseinfo, NoiseFloorExtensionType.PREAMP_BYPASSED);
+				extensionFlags = CombineValues(extensionFlags, NoiseFloorExtensionType.PREAMP_BYPASSED);
 			}
 			else if (option == NoiseFloorExtension.Nfe_OPTION_CODE)
 			{
-				niseinfo = CombineValues(niseinfo, NoiseFloorExtensionType.PREAMP_NOT_BYPASSED);
+				extensionFlags = CombineValues(extensionFlags, NoiseFloorExtensionType.PREAMP_NOT_BYPASSED);
 			}
-			return niseinfo;
+			return extensionFlags;
 		}
 
 		#region Method overrides

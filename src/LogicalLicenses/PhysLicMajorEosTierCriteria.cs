@@ -64,8 +64,7 @@ namespace Agilent.SA.LogicalLicenses
         {
             // Base product, generation and tier tests come first; only keys passing them reach the
             // option check below.
-            bool match = base.IsMatch(physicalLicenseInfo);
-            if (!match)
+            if (!base.IsMatch(physicalLicenseInfo))
             {
                 return false;
             }

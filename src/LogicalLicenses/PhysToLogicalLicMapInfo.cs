@@ -104,16 +104,16 @@ namespace Agilent.SA.LogicalLicenses
                     // Date-style versions such as 2023.0615 are above 2000 and get four decimals;
                     // small versions such as 1.5 print as 1.500.
                     var format = Version > 2000.0 ? "0000.0000" : "0.000";
-                    string s = foundBefore ? "updated" : "first";
+                    string matchKind = foundBefore ? "updated" : "first";
                     if (foundBefore && (versionBefore == Version))
                     {
-                        s = "another"; // (e.g., special group license including part of another)
+                        matchKind = "another"; // (e.g., special group license including part of another)
                     }
                     System.Diagnostics.Trace.WriteLine(string.Format("[{0}].EvaluatePhysicalLicense('{1}', '{2}') found {3} match, Version={4}",
                                              TypeToString(),
                                              MatchCriteria.ToString(),
                                              physicalLicenseInfo.Key.ToString(),
-                                             s, Version.ToString(format)),
+                                             matchKind, Version.ToString(format)),
                                              LogicalLicenseBase.DebugSwitch.DisplayName);
                 }
 

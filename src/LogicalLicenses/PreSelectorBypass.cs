@@ -46,13 +46,13 @@ namespace Agilent.SA.LogicalLicenses
 		{
 			// Defaults of band -1 and a range of 0 to MaxValue are returned unchanged for N9000A,
 			// N9000B and unlisted models.
-			double lowestBypassFreq = 0.0;
-			double highestBypassFreq = double.MaxValue;
-			int lowestBypassBand = -1;
-			int highestBypassBand = -1;
+			double lowestBypassFreq = PreselectorBypassHelper.DefaultLowestBypassFreq;
+			double highestBypassFreq = PreselectorBypassHelper.DefaultHighestBypassFreq;
+			int lowestBypassBand = PreselectorBypassHelper.NoBypassBand;
+			int highestBypassBand = PreselectorBypassHelper.NoBypassBand;
 
-			double lowestBypassFreqBand2 = 0.0;
-			double highestBypassFreqBand2 = double.MaxValue;
+			double lowestBypassFreqBand2 = PreselectorBypassHelper.DefaultLowestBypassFreq;
+			double highestBypassFreqBand2 = PreselectorBypassHelper.DefaultHighestBypassFreq;
 
             // N9000A and N9000B keep the default band info
             if ("N9000A" != _modelNumber && "N9000B" != _modelNumber)

@@ -216,8 +216,7 @@ namespace Agilent.SA.LogicalLicenses
             {
                 lock (m_validCultures)
                 {
-                    var ret = new List<CultureInfo>(this.m_validCultures.Values);
-                    return ret.ToArray();
+                    return new List<CultureInfo>(this.m_validCultures.Values).ToArray();
                 }
             }
         }
