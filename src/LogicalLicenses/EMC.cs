@@ -115,18 +115,18 @@ namespace Agilent.SA.LogicalLicenses
                 otherKeys.Sort();
 
                 // Compare key-pairs from smaller of the two dictionaries
-                var loop = Math.Min(this.Count, other.Count);
-                for (int key = 0; key < loop; key++)
+                var pairCount = Math.Min(this.Count, other.Count);
+                for (int index = 0; index < pairCount; index++)
                 {
                     // Keys are compared with the current culture's string ordering.
-                    retVal = thisKeys[key].CompareTo(otherKeys[key]);
+                    retVal = thisKeys[index].CompareTo(otherKeys[index]);
                     if (retVal != 0)
                     {
                         return retVal;
                     }
                     // Looks up other by this dictionary's key; that is safe because the keys at
                     // this position were just found equal.
-                    retVal = this[thisKeys[key]].CompareTo(other[thisKeys[key]]);
+                    retVal = this[thisKeys[index]].CompareTo(other[thisKeys[index]]);
                     if (retVal != 0)
                     {
                         return retVal;

@@ -14,11 +14,11 @@ namespace Agilent.SA.LogicalLicenses
         /// builds.
         /// </summary>
         Func<ExternalDigitizerControlLicensedFeatures> GetPrerequisiteLicenses;
-        public EdcProperty( string logLicName, Func<ExternalDigitizerControlLicensedFeatures> getPrerequisiteLIcenses )
+        public EdcProperty( string logLicName, Func<ExternalDigitizerControlLicensedFeatures> getPrerequisiteLicenses )
             : base( logLicName, ExternalDigitizerControlLicensedFeatures.None )
         {
-            GetPrerequisiteLicenses = getPrerequisiteLIcenses;
-            AssertUtil.DebugAssert( GetType().Name + " constructor", this.GetPrerequisiteLicenses != null, "The getPrerequisiteLIcenses argument must not be null!" ) ;
+            GetPrerequisiteLicenses = getPrerequisiteLicenses;
+            AssertUtil.DebugAssert( GetType().Name + " constructor", this.GetPrerequisiteLicenses != null, "The getPrerequisiteLicenses argument must not be null!" ) ;
         }
         #region Flags methods
         public override ExternalDigitizerControlLicensedFeatures ClearFlag( ExternalDigitizerControlLicensedFeatures value, ExternalDigitizerControlLicensedFeatures mask )

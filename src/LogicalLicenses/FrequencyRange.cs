@@ -116,7 +116,7 @@ namespace Agilent.SA.LogicalLicenses
             }
         }
 
-        #region IFrequencyRangeFinder implementation
+        #region IFrequencyRangeFeatureFinder implementation
         /// <summary>
         /// Returns the lowest option frequency that is at least freqInHz, or null if none covers
         /// it; e.g. at 5 GHz, options 03 and 07 give 07.

@@ -47,7 +47,7 @@ namespace Agilent.SA.LogicalLicenses
                 return 0.0;
             }
 
-            Double frequencyOptionScaler;
+            Double optionFrequency;
 
             // Matching is by suffix only, so the prefix letter does not affect the frequency.
             if (modelOpt.EndsWith(FrequencyRange.OPT_3GHZ))
@@ -56,87 +56,87 @@ namespace Agilent.SA.LogicalLicenses
                 // these models and 3.6 GHz on the rest.
                 if (_model == "N9000A" || _model == "N9000B" || _model == "M9290A")
                 {
-                    frequencyOptionScaler = 3.0 * 1e9;
+                    optionFrequency = 3.0 * 1e9;
                 }
                 else
                 {
-                    frequencyOptionScaler = 3.6 * 1e9;
+                    optionFrequency = 3.6 * 1e9;
                 }
             }
             else if (modelOpt.EndsWith(FrequencyRange.OPT_4GHZ))
             {
                 if (_model == "E7515A" || _model == "E7515B")
                 {
-                    frequencyOptionScaler = 4.0 * 1e9;
+                    optionFrequency = 4.0 * 1e9;
                 }
                 else
                 {
-                    frequencyOptionScaler = 3.9 * 1e9;
+                    optionFrequency = 3.9 * 1e9;
                 }
             }
             else if (modelOpt.EndsWith(FrequencyRange.OPT_6GHZ))
             {
-                frequencyOptionScaler = 6.0 * 1e9;
+                optionFrequency = 6.0 * 1e9;
             }
             else if (modelOpt.EndsWith(FrequencyRange.OPT_7GHZ))
             {
                 if (_model == "N9000A" || _model == "N9000B" || _model == "M9290A")
                 {
-                    frequencyOptionScaler = 7.5 * 1e9;
+                    optionFrequency = 7.5 * 1e9;
                 }
                 else
                 {
-                    frequencyOptionScaler = 7.0 * 1e9;
+                    optionFrequency = 7.0 * 1e9;
                 }
             }
             else if (modelOpt.EndsWith(FrequencyRange.OPT_8GHZ))
             {
-                frequencyOptionScaler = 8.4 * 1e9;
+                optionFrequency = 8.4 * 1e9;
             }
             else if (modelOpt.EndsWith(FrequencyRange.OPT_13GHZ))
             {
-                frequencyOptionScaler = 13.6 * 1e9;
+                optionFrequency = 13.6 * 1e9;
             }
             else if (modelOpt.EndsWith(FrequencyRange.OPT_14GHZ))
             {
-                frequencyOptionScaler = 14.0 * 1e9;
+                optionFrequency = 14.0 * 1e9;
             }
             else if (modelOpt.EndsWith(FrequencyRange.OPT_26GHZ))
             {
                 // Option 26 is 26.5 GHz, not 26 GHz.
-                frequencyOptionScaler = 26.5 * 1e9;
+                optionFrequency = 26.5 * 1e9;
             }
             else if (modelOpt.EndsWith(FrequencyRange.OPT_32GHZ))
             {
-                frequencyOptionScaler = 32.0 * 1e9;
+                optionFrequency = 32.0 * 1e9;
             }
             else if (modelOpt.EndsWith(FrequencyRange.OPT_40GHZ))
             {
-                frequencyOptionScaler = 40.0 * 1e9;
+                optionFrequency = 40.0 * 1e9;
             }
             else if (modelOpt.EndsWith(FrequencyRange.OPT_43GHZ))
             {
-                frequencyOptionScaler = 43.0 * 1e9;
+                optionFrequency = 43.0 * 1e9;
             }
             else if (modelOpt.EndsWith(FrequencyRange.OPT_44GHZ))
             {
-                frequencyOptionScaler = 44.0 * 1e9;
+                optionFrequency = 44.0 * 1e9;
             }
             else if (modelOpt.EndsWith(FrequencyRange.OPT_50GHZ))
             {
-                frequencyOptionScaler = 50.0 * 1e9;
+                optionFrequency = 50.0 * 1e9;
             }
             else if (modelOpt.EndsWith(FrequencyRange.OPT_85GHZ))
             {
-                frequencyOptionScaler = 85.0 * 1e9;
+                optionFrequency = 85.0 * 1e9;
             }
             else if (modelOpt.EndsWith(FrequencyRange.OPT_90GHZ))
             {
-                frequencyOptionScaler = 90.0 * 1e9;
+                optionFrequency = 90.0 * 1e9;
             }
             else if (modelOpt.EndsWith(FrequencyRange.OPT_110GHZ))
             {
-                frequencyOptionScaler = 110.0 * 1e9;
+                optionFrequency = 110.0 * 1e9;
             }
             else
             {
@@ -144,7 +144,7 @@ namespace Agilent.SA.LogicalLicenses
                 return 0.0;
             }
 
-            return frequencyOptionScaler;
+            return optionFrequency;
         }
         #region Member variables
 

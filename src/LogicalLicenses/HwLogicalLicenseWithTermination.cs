@@ -53,19 +53,19 @@ namespace Agilent.SA.LogicalLicenses
         {
             // The round-to value shrinks as the exit nears, from hours at 24 h and 12 h down to
             // single seconds in the last minute.
-            _messages.Add(new TerminationMessage(new TimeSpan(24, 0, 0), "PleaseRestartXSA", 3600));
-            _messages.Add(new TerminationMessage(new TimeSpan(12, 0, 0), "PleaseRestartXSA", 3600));
-            _messages.Add(new TerminationMessage(new TimeSpan(5, 0, 0), "PleaseRestartXSA", 1800));
-            _messages.Add(new TerminationMessage(new TimeSpan(2, 0, 0), "PleaseRestartXSA", 1800));
-            _messages.Add(new TerminationMessage(new TimeSpan(1, 0, 0), "PleaseRestartXSA", 60));
-            _messages.Add(new TerminationMessage(new TimeSpan(0, 15, 0), "AutoRestartXSA", 60));
-            _messages.Add(new TerminationMessage(new TimeSpan(0, 10, 0), "AutoRestartXSA", 60));
-            _messages.Add(new TerminationMessage(new TimeSpan(0, 5, 0), "AutoRestartXSA", 60));
-            _messages.Add(new TerminationMessage(new TimeSpan(0, 1, 0), "AutoRestartXSA", 1));
-            _messages.Add(new TerminationMessage(new TimeSpan(0, 0, 15), "AutoRestartXSA", 1));
-            _messages.Add(new TerminationMessage(new TimeSpan(0, 0, 10), "AutoRestartXSA", 1));
-            _messages.Add(new TerminationMessage(new TimeSpan(0, 0, 5), "AutoRestartXSA", 1));
-            _messages.Add(new TerminationMessage(new TimeSpan(0, 0, 1), "AutoRestartXSA", 1));
+            _messages.Add(new TerminationMessage(new TimeSpan(24, 0, 0), "PleaseRestartXSA", TerminationMessage.RoundToHours));
+            _messages.Add(new TerminationMessage(new TimeSpan(12, 0, 0), "PleaseRestartXSA", TerminationMessage.RoundToHours));
+            _messages.Add(new TerminationMessage(new TimeSpan(5, 0, 0), "PleaseRestartXSA", TerminationMessage.RoundToHalfHours));
+            _messages.Add(new TerminationMessage(new TimeSpan(2, 0, 0), "PleaseRestartXSA", TerminationMessage.RoundToHalfHours));
+            _messages.Add(new TerminationMessage(new TimeSpan(1, 0, 0), "PleaseRestartXSA", TerminationMessage.RoundToMinutes));
+            _messages.Add(new TerminationMessage(new TimeSpan(0, 15, 0), "AutoRestartXSA", TerminationMessage.RoundToMinutes));
+            _messages.Add(new TerminationMessage(new TimeSpan(0, 10, 0), "AutoRestartXSA", TerminationMessage.RoundToMinutes));
+            _messages.Add(new TerminationMessage(new TimeSpan(0, 5, 0), "AutoRestartXSA", TerminationMessage.RoundToMinutes));
+            _messages.Add(new TerminationMessage(new TimeSpan(0, 1, 0), "AutoRestartXSA", TerminationMessage.RoundToSeconds));
+            _messages.Add(new TerminationMessage(new TimeSpan(0, 0, 15), "AutoRestartXSA", TerminationMessage.RoundToSeconds));
+            _messages.Add(new TerminationMessage(new TimeSpan(0, 0, 10), "AutoRestartXSA", TerminationMessage.RoundToSeconds));
+            _messages.Add(new TerminationMessage(new TimeSpan(0, 0, 5), "AutoRestartXSA", TerminationMessage.RoundToSeconds));
+            _messages.Add(new TerminationMessage(new TimeSpan(0, 0, 1), "AutoRestartXSA", TerminationMessage.RoundToSeconds));
         }
 
         public HwLogicalLicenseWithTermination()
@@ -382,8 +382,8 @@ namespace Agilent.SA.LogicalLicenses
                 {
                     if (!_earliestForceExit.License._messagesIssued.Contains(msg))
                     {
-                        DateTime nextGuy = _earliestForceExit.ForceExitTime.Subtract(msg.TimeBeforeExit);
-                        msToWait = (int)Math.Ceiling((nextGuy - DateTime.Now).TotalMilliseconds);
+                        DateTime nextMessageTime = _earliestForceExit.ForceExitTime.Subtract(msg.TimeBeforeExit);
+                        msToWait = (int)Math.Ceiling((nextMessageTime - DateTime.Now).TotalMilliseconds);
                         if (msToWait >= 1000)   // Don't ring things too close together
                         {
                             break;
@@ -421,7 +421,7 @@ namespace Agilent.SA.LogicalLicenses
             StringBuilder diagMsg = new StringBuilder();    // Key information for the instrument log
             logMsg.Append("Forcing exit due to removal or expiration of the following:");
             diagMsg.Append("Forcing exit due to removal or expiration of the following: ");
-            bool appendComma = true;
+            bool isFirstEntry = true;
             lock (_termStaticStateLock)
             {
                 foreach (TerminationEntry entry in _expiredLicenses)
@@ -431,9 +431,9 @@ namespace Agilent.SA.LogicalLicenses
                         entry.License.Feature, entry.License.VersionText, entry.License.DisplayFeature, entry.ForceExitTime.ToString());
 
                     // Format: FeatureName:Version description,
-                    if (appendComma)
+                    if (isFirstEntry)
                     {
-                        appendComma = false;
+                        isFirstEntry = false;
                     }
                     else
                     {
@@ -475,8 +475,7 @@ namespace Agilent.SA.LogicalLicenses
             catch (Exception ex)
             {
                 // Handle errors that have occured in the exit/restart path.
-                string restartFailMsg = "Failed to restart instrument";
-                MessageLogger.Instance.PublishException(restartFailMsg, ex);
+                MessageLogger.Instance.PublishException("Failed to restart instrument", ex);
                 if (m_messageService != null)
                 {
                     // Post the 'Windows callback error' to the big display (and maybe the log in some cases)

@@ -773,13 +773,12 @@ namespace Agilent.SA.LogicalLicenses
             IPhysLicenseSearchFilter additionalFilter,
             bool usesOption = true)
         {
-            var idEntry = new PhysicalLicenseSearchEntry(
+            AddId(new PhysicalLicenseSearchEntry(
                     this,
                     specialGroupValue.ToString(),
                     GroupByEnum.LicenseGroupId,
                     usesOption,
-                    additionalFilter);
-            AddId(idEntry);
+                    additionalFilter));
         }
 
         protected void AddId(
@@ -787,13 +786,12 @@ namespace Agilent.SA.LogicalLicenses
             bool usesOption = true,
             IEnumerable<IPhysLicenseSearchFilter> additionalFilters = null)
         {
-            var idEntry = new PhysicalLicenseSearchEntry(
+            AddId(new PhysicalLicenseSearchEntry(
                     this,
                     specialGroupValue.ToString(),
                     GroupByEnum.LicenseGroupId,
                     usesOption,
-                    additionalFilters);
-            AddId(idEntry);
+                    additionalFilters));
 
             // Any special group that uses options makes the preferred id follow property changes.
             if (usesOption)
@@ -852,14 +850,11 @@ namespace Agilent.SA.LogicalLicenses
                 }
             }
 
-            IPhysLicenseSearchFilter filter = new GenerationListFilter(allowedVersions);
-            PhysicalLicenseSearchEntry idEntry = new PhysicalLicenseSearchEntry(
+            this.AddId(new PhysicalLicenseSearchEntry(
                     this, 
                     idStemBase, 
                     GroupByEnum.LicenseGroupId,
-                    false, filter);
-
-            this.AddId(idEntry);
+                    false, new GenerationListFilter(allowedVersions)));
         }
 
         /// <summary>
@@ -932,8 +927,7 @@ namespace Agilent.SA.LogicalLicenses
 
             bool usesOption = DetermineGroupParameter(id, ref searchType);
 
-            var idEntry = new PhysicalLicenseSearchEntry(this, id, searchType, usesOption);
-            return idEntry;
+            return new PhysicalLicenseSearchEntry(this, id, searchType, usesOption);
         }
 
         /// <summary>
@@ -1327,8 +1321,7 @@ namespace Agilent.SA.LogicalLicenses
 
             bool usesOption = DetermineGroupParameter(id, ref searchType);
 
-            var idEntry = new PhysicalLicensePrereqSearchEntry(this, id, searchType, usesOption, (IEnumerable<IPhysLicenseSearchFilter>)null);
-            return idEntry;
+            return new PhysicalLicensePrereqSearchEntry(this, id, searchType, usesOption);
         }
 
         /// <summary>
@@ -1724,8 +1717,7 @@ namespace Agilent.SA.LogicalLicenses
 
             // Reads the static handler, so it depends on an instance having been constructed
             // first.
-            IPhysicalLicenseInfo license = m_licenseHandler.GetPhysicalLicenseInfo(id);
-            return license;
+            return m_licenseHandler.GetPhysicalLicenseInfo(id);
         }
 
         /// <summary>
@@ -2140,8 +2132,7 @@ namespace Agilent.SA.LogicalLicenses
                 !string.IsNullOrEmpty(featureCategory),
                 "Feature must not be null or empty!");
 
-            var entry = CreateGroup(featureCategory, categoryType);
-            Initialize(entry, true);
+            Initialize(CreateGroup(featureCategory, categoryType), true);
         }
 
         /// <summary>
@@ -2323,7 +2314,7 @@ namespace Agilent.SA.LogicalLicenses
         private string m_publicKeyToken;
         private string m_feature = string.Empty;
         private int m_physLicIdIndex = -1;
-        private PhysicalLicenseVersion _version = new PhysicalLicenseVersion("1.000");
+        private PhysicalLicenseVersion _version = new PhysicalLicenseVersion(PhysicalLicenseVersion.DefaultVersion);
         private string m_displayFeature = string.Empty;
         private string m_id = string.Empty;
         private List<PhysicalLicenseSearchEntry> _physLicGroupList = new List<PhysicalLicenseSearchEntry>();
@@ -2687,8 +2678,7 @@ namespace Agilent.SA.LogicalLicenses
                     }
 
                     // read, we've found the *one* we're looking for.
-                    bool found = _preferredIdLicense.Feature.Equals(_foundIdLicense.Feature);
-                    return found;
+                    return _preferredIdLicense.Feature.Equals(_foundIdLicense.Feature);
                 }
             }
 
@@ -3192,8 +3182,7 @@ namespace Agilent.SA.LogicalLicenses
                     builder.Append(license.FeatureData.Generation);
                 }
 
-                string ret = builder.ToString();
-                return ret;
+                return builder.ToString();
             }
 
             /// <summary>

@@ -93,7 +93,7 @@ namespace Agilent.SA.LogicalLicenses
         #endregion
 
 
-        #region  ILogicalLicensePropertyBase ImplementationCONTROLLER
+        #region  ILogicalLicensePropertyBase Implementation
         public virtual T CopyValue()
         {
             return this.CopyValue(Value);
@@ -106,7 +106,7 @@ namespace Agilent.SA.LogicalLicenses
                 if (DefaultValue == null && Value == null) return true;
                 if (DefaultValue == null) return false;
                 if (Value == null) return false;
-                return Value.CompareTo((T)DefaultValue) == 0;
+                return Value.CompareTo(DefaultValue) == 0;
             }
         }
  
@@ -159,8 +159,8 @@ namespace Agilent.SA.LogicalLicenses
             ResetValue();
             if (LogicalLicenseBase.DebugSwitch.TraceVerbose)
             {
-                string assertText = Value == null ? "<null>" : Value.ToString();
-                Trace.WriteLine(string.Format("Reset to Value={0}", assertText), DebugCategory);
+                string valueText = Value == null ? "<null>" : Value.ToString();
+                Trace.WriteLine(string.Format("Reset to Value={0}", valueText), DebugCategory);
             }
         }
         public virtual bool Update(ILogicalLicensePropertyBase other)
