@@ -243,7 +243,7 @@ namespace Agilent.SA.PhysicalLicenses
             get
             {
                 EnhancementVersionToLevelTable result =
-                    new EnhancementVersionToLevelTable(string.Format("{0}", FeatureId.ToString()), 0);
+                    new EnhancementVersionToLevelTable(FeatureId.ToString(), 0);
                 lock (_stateLock)
                 {
                     foreach (EnhancementLevelEntry entry in _entries.Values)

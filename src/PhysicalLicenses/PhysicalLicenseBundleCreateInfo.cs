@@ -86,7 +86,7 @@ namespace Agilent.SA.PhysicalLicenses
         /// </summary>
         public override bool MergeDefinition(IPhysicalLicenseCreationInfo other)
         {
-            bool bundlesAdded = base.MergeDefinition(other);
+            bool changed = base.MergeDefinition(other);
 
             if (other is PhysicalLicenseBundleCreateInfo)
             {
@@ -98,12 +98,12 @@ namespace Agilent.SA.PhysicalLicenses
                     if (!m_bundledLicenses.ContainsKey(licInfo))
                     {
                         m_bundledLicenses.Add(licInfo, licInfo);
-                        bundlesAdded = true;
+                        changed = true;
                     }
                 }
             }
 
-            return bundlesAdded;
+            return changed;
         }
     }
 }

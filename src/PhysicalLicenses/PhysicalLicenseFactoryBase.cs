@@ -107,8 +107,7 @@ namespace Agilent.SA.PhysicalLicenses
             // value.
             if ( string.IsNullOrEmpty( m_modelNumber ) )
             {
-                ILicenseHandler lh = LicenseHandlerInterfaces.LicenseHandlerHelper.GetLicenseHandler();
-                m_modelNumber = lh.GetModelNumber(); 
+                m_modelNumber = LicenseHandlerInterfaces.LicenseHandlerHelper.GetLicenseHandler().GetModelNumber(); 
                 
             }
 
@@ -169,8 +168,7 @@ namespace Agilent.SA.PhysicalLicenses
             {
                 // Returns a new array on each call, so callers cannot change the internal list
                 // through it.
-                IPhysicalLicenseCreationInfo[] ret = m_createInfoList.ToArray();
-                return ret;
+                return m_createInfoList.ToArray();
             }
         }
 
@@ -547,19 +545,19 @@ namespace Agilent.SA.PhysicalLicenses
         {
             // Throws when enhancementInfo is null, unlike the multi-tier helpers, which accept
             // null.
-            foreach ( EnhancementFeatureEntries job in enhancementInfo.EnhancementFeatures )
+            foreach ( EnhancementFeatureEntries featureEntry in enhancementInfo.EnhancementFeatures )
             {
                 string number = string.Format( "{0}{1}-{2}",
                     baseNumberOnly,
-                    job.FeatureId.BaseFeatureGeneration,
-                    job.FeatureId.OptionBase );
+                    featureEntry.FeatureId.BaseFeatureGeneration,
+                    featureEntry.FeatureId.OptionBase );
 
                 // If null description for this feature, then use good data from common
-                string desc = String.IsNullOrEmpty( job.Description ) ? enhancementInfo.CommonDescription : job.Description;
+                string desc = String.IsNullOrEmpty( featureEntry.Description ) ? enhancementInfo.CommonDescription : featureEntry.Description;
 
                 AddModelBasedFeatureWithOptionCombos( number, desc, Version_1_000
                     , EnablesUiType.None, PhysicalLicenseOS.All
-                    , job.LevelTable, null, null, int.MaxValue );
+                    , featureEntry.LevelTable, null, null, int.MaxValue );
             }
         }
 
@@ -719,13 +717,13 @@ namespace Agilent.SA.PhysicalLicenses
             }
             m_gpVsaCommonOptionsAdded = true;
 
-            foreach ( Vsa89601XLicenses.InfoEntry job in Vsa89601XLicenses.Vsa89601XFeatures )
+            foreach ( Vsa89601XLicenses.InfoEntry info in Vsa89601XLicenses.Vsa89601XFeatures )
             {
-                if ( job.IsBaseOption == true )
+                if ( info.IsBaseOption == true )
                 {
                     // Added straight to the list, so the OS filter and the trial and beta tracking
                     // in AddFeature are skipped.
-                    m_createInfoList.Add( new PhysicalLicenseCreationInfo( job.Feature, Version_1_000, job.Description, job.EnablesUI, job.RequiredOS, null ) );
+                    m_createInfoList.Add( new PhysicalLicenseCreationInfo( info.Feature, Version_1_000, info.Description, info.EnablesUI, info.RequiredOS, null ) );
                 }
             }
         }
@@ -746,11 +744,11 @@ namespace Agilent.SA.PhysicalLicenses
             }
             else
             {
-                foreach ( KeyValuePair<string, string> job in Vsa89601XLicenses.SuffixList )
+                foreach ( KeyValuePair<string, string> licType in Vsa89601XLicenses.SuffixList )
                 {
                     // For example base "89601", key "B" and option "200" give "89601B-200"; the OS
                     // check was made once above.
-                    m_createInfoList.Add( new PhysicalLicenseCreationInfo( baseFeature + job.Key + "-" + option, version, baseDescription, job.Value, enablesUI, PhysicalLicenseOS.All, null ) );
+                    m_createInfoList.Add( new PhysicalLicenseCreationInfo( baseFeature + licType.Key + "-" + option, version, baseDescription, licType.Value, enablesUI, PhysicalLicenseOS.All, null ) );
                 }
             }
         }
@@ -760,8 +758,7 @@ namespace Agilent.SA.PhysicalLicenses
         /// </summary>
         protected void AddModelBasedBundledFeature( PhysicalLicenseBundleEntryInfo[] appInfo, string bundledOption, string bundledVersion, string bundledDescription )
         {
-            IEnumerable<string> modelPrefixList = PhysLicNamingConventions.ModelApplicationPrefixList;
-            foreach ( string prefix in modelPrefixList )
+            foreach ( string prefix in PhysLicNamingConventions.ModelApplicationPrefixList )
             {
                 List<PhysicalLicenseBundleEntryInfo> bundleFeatureSet = new List<PhysicalLicenseBundleEntryInfo>();
                 foreach ( PhysicalLicenseBundleEntryInfo bi in appInfo )

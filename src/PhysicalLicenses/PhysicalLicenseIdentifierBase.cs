@@ -104,8 +104,7 @@ namespace Agilent.SA.PhysicalLicenses
                 }
                 // Support contract capability depends only on the generation letter being in the
                 // end-of-support list. Subclasses may override it outright.
-                var result = PhysLicNamingConventions.UsesEndOfSupportGenerationList.Contains(this.Generation);
-                return result;
+                return PhysLicNamingConventions.UsesEndOfSupportGenerationList.Contains(this.Generation);
             }
         }
 
@@ -322,10 +321,10 @@ namespace Agilent.SA.PhysicalLicenses
                 {
                     return string.Empty;
                 }
-                var firstString = ModelNumber;
+                var modelNumber = ModelNumber;
                 // These two model numbers have no generation letter, so the whole number counts as
                 // the base.
-                if (firstString == "M90XA" || firstString == "PCSERNO")
+                if (modelNumber == "M90XA" || modelNumber == "PCSERNO")
                 {
                     return string.Empty;
                 }
